@@ -25,7 +25,7 @@ public class ClothesController : Singleton<ClothesController>
 	{	
 	}
 	
-	void OnApplicationQPause(bool statePause)
+	void OnApplicationPause(bool statePause)
 	{
 		if( statePause )
 		{

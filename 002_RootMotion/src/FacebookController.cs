@@ -24,7 +24,7 @@ public class FacebookController : Singleton<FacebookController>
 		if(error != null)
 			Debug.LogError( error );
 		else
-			Utils.logObject( result );
+			Prime31.Utils.logObject( result );
 	}
 		
 	private void sessionOpenedEvent()

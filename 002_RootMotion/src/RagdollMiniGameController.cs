@@ -4,7 +4,6 @@ using System.Xml;
 using System;
 using System.IO;
 using System.Collections.Generic;
-using com.projectproperty;
 
 /// <summary>
 /// Drives the ragdoll mini-game: countdown, falling weapons and money, score, result screen, and
@@ -902,7 +901,7 @@ public class RagdollMiniGameController : MiniGameController
 		{
 			HeartButton.Instance.RemoveHearts(1);
 			CurrentCharacter.currStrength = CurrentCharacter.strength;
-			DecalSystem.Instance.HideAllDecals();
+			Singleton<DecalSystem.DecalSystem>.Instance.HideAllDecals();
 			SetHeartBar(CurrentCharacter.currStrength);
 			popupWindowMiniGame.CloseWindow();
 			SetGameState(GameState.GS_START_COUNT);

@@ -26,7 +26,7 @@ public class WeaponExplodeBehavior : WeaponBehavior {
 	void Update ()
 	{
 		// Outside normal game mode the explosive is removed without exploding.
-		if(GameController.Instance.Type != GameController.GameType.GT_NORMAL)
+		if(GameController.Instance.Type != GameController.GameType.GT_KICKING)
 		{
 			m_destroyer.Destroy();
 		}

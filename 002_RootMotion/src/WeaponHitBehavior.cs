@@ -45,7 +45,7 @@ public class WeaponHitBehavior : WeaponBehavior {
 	
 	void Update ()
 	{
-		if(GameController.Instance.Type != GameController.GameType.GT_NORMAL)
+		if(GameController.Instance.Type != GameController.GameType.GT_KICKING)
 		{
 			m_destroyer.Destroy();
 		}

@@ -66,7 +66,7 @@ public class WeaponStuckBehavior : WeaponBehavior
 	private void Update()
 	{
         // Any game mode other than normal clears thrown weapons almost at once.
-        if (GameController.Instance.Type != GameType.GT_NORMAL)
+        if (GameController.Instance.Type != GameController.GameType.GT_KICKING)
         {
             StartDestroy(0.02f);
         }
@@ -123,7 +123,7 @@ public class WeaponStuckBehavior : WeaponBehavior
                             // The hit animation plays only for a hard enough impact on a character
                             // still in its normal state; the side comes from which side of the
                             // target weapon this weapon is on.
-                            if(collision.impactForceSum.magnitude > 2.5f && bone.character.charState == Character.CharState.Normal)
+                            if(collision.impactForceSum.magnitude > 2.5f && bone.character.charState == Character.CharState.CS_NORMAL)
                             {
 
                                 float targetX = WeaponController.Instance.targetWeapon.transform.position.x;
@@ -204,13 +204,13 @@ public class WeaponStuckBehavior : WeaponBehavior
 			Vector3 tvForward = direction;
 		    switch(dirType)
 		    {
-		        case DirType.DT_FORWARD:
+		        case Weapon.DirType.DT_FORWARD:
 					tvObj.transform.forward = tvForward; 
 					break;
-				case DirType.DT_UP:
+				case Weapon.DirType.DT_UP:
 					tvObj.transform.up = tvForward;
 					break;
-				case DirType.DT_RIGHT:
+				case Weapon.DirType.DT_RIGHT:
 		            tvObj.transform.right = tvForward;
 		            break;
 		    }
@@ -252,13 +252,13 @@ public class WeaponStuckBehavior : WeaponBehavior
 		Vector3 tvForward = dir;
 	    switch(dirType)
 	    {
-	        case DirType.DT_FORWARD:
+	        case Weapon.DirType.DT_FORWARD:
 				transform.forward = tvForward; 
 				break;
-			case DirType.DT_UP:
+			case Weapon.DirType.DT_UP:
 				transform.up = tvForward;
 				break;
-			case DirType.DT_RIGHT:
+			case Weapon.DirType.DT_RIGHT:
 	            transform.right = tvForward;
 	            break;
 	    }
@@ -273,13 +273,13 @@ public class WeaponStuckBehavior : WeaponBehavior
 	    Vector3 tvV = Vector3.zero;
 	    switch(dirType)
 	    {
-	        case DirType.DT_FORWARD:
+	        case Weapon.DirType.DT_FORWARD:
 				tvV = transform.forward;
 				break;
-			case DirType.DT_UP:
+			case Weapon.DirType.DT_UP:
 				tvV = transform.up;
 				break;
-			case DirType.DT_RIGHT:
+			case Weapon.DirType.DT_RIGHT:
 	            tvV = transform.right;
 	            break;
 	    }
@@ -334,7 +334,7 @@ public class WeaponStuckBehavior : WeaponBehavior
             bone.rigidbody.AddForce(dir * 200f, ForceMode.Acceleration);
 
 
-            if (bone.character.charState == Character.CharState.Normal)
+            if (bone.character.charState == Character.CharState.CS_NORMAL)
             {
                 float targetX = WeaponController.Instance.targetWeapon.transform.position.x;
                 if (transform.position.x > targetX)
