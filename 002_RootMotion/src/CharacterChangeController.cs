@@ -42,6 +42,7 @@ public class CharacterChangeController : Singleton<CharacterChangeController>
 
 	void Start()
 	{				
+		Load();
 	}
 		
 	void Update()

@@ -5,7 +5,7 @@ using System;
 /// Holds one Weapon prefab per name from Resources/Weapons, tracks the selected prefab, the aiming
 /// shot weapon and every joint weapon created, and spawns weapons from screen-space input.
 /// </summary>
-public class WeaponController : Singleton<WeaponController> {
+public class WeaponController : Singleton<WeaponController>, ISlideListener {
 
 	public string setActiveWeaponNameOnStart;
 
@@ -46,6 +46,7 @@ public class WeaponController : Singleton<WeaponController> {
 	string m_currWeaponName;
 
 	Weapon m_shotWeapon;
+	Weapon m_lastWeapon;
 	
 	/// <summary>
 	/// Joint weapons created here; DestroyJoint and DestroyAllJoint keep this list in step with the
@@ -97,6 +98,7 @@ public class WeaponController : Singleton<WeaponController> {
 	void Awake()
 	{
 		m_currWeaponPrefab = null;
+		if(sliderController) sliderController.AddListener(this);
 	}
 	void OnApplicationQuit()
 	{
@@ -112,6 +114,10 @@ public class WeaponController : Singleton<WeaponController> {
 			}
 		}
 	}
+	public void OnSlideBegin(Vector3 pos) {}
+	public void OnSlide(Vector3 startPos, Vector3 currPos, SliderTouch touch) { if(m_lastWeapon!=null) m_lastWeapon.sliderTouch=touch; }
+	public void OnSlideEnd(Vector3 pos) {}
+	public void OnTap(Vector3 pos) {}
 	/// <summary>
 	/// Projects the screen point onto the head's z plane and reports whether it lies within
 	/// minDistToCharacter of the head.
@@ -296,6 +302,7 @@ public class WeaponController : Singleton<WeaponController> {
 			}
 		} else {
 			weapon=m_currWeaponPrefab.InitWeapon(newPos, newDir, increaseForce,true);
+			m_lastWeapon=weapon;
 			if(m_isSniperMode && weapon!=null) {
 				CameraController.Instance.EnableFollow(weapon.transform);
 			}
@@ -368,6 +375,7 @@ public class WeaponController : Singleton<WeaponController> {
 
 		}
 		Weapon weapon=m_currWeaponPrefab.InitWeapon(newPos, newDir, increaseForce,true);
+		m_lastWeapon=weapon;
 		if(m_isSniperMode && weapon!=null) {
 			CameraController.Instance.EnableFollow(weapon.transform);
 		}

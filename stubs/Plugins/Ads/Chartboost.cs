@@ -1,0 +1,56 @@
+// Stand-in for the Chartboost plug-in: no ad is ever shown; show calls report that nothing was shown.
+using System;
+using UnityEngine;
+
+public static class Chartboost
+{
+    public static void CacheMoreApps()
+    {
+        ChartboostManager.OnCacheMoreApps();
+    }
+
+    public static void ShowMoreApps()
+    {
+        ChartboostManager.OnFailToLoadMoreApps();
+    }
+
+    public static void ShowInterstitial(string location)
+    {
+        ChartboostManager.OnFailToLoadInterstitial(location);
+    }
+}
+
+// The plug-in's manager object in the scene: Chartboost starts with it and reports
+// onInitCompleteEvent in its first Update, after every Start of the scene has run.
+public class ChartboostManager : MonoBehaviour
+{
+    public static event Action onInitCompleteEvent;
+    public static event Action didCacheMoreAppsEvent;
+    public static event Action didFailToLoadMoreAppsEvent;
+    public static event Action<string> didFailToLoadInterstitialEvent;
+
+    internal static void OnCacheMoreApps()
+    {
+        if (didCacheMoreAppsEvent != null)
+            didCacheMoreAppsEvent();
+    }
+
+    internal static void OnFailToLoadMoreApps()
+    {
+        if (didFailToLoadMoreAppsEvent != null)
+            didFailToLoadMoreAppsEvent();
+    }
+
+    internal static void OnFailToLoadInterstitial(string location)
+    {
+        if (didFailToLoadInterstitialEvent != null)
+            didFailToLoadInterstitialEvent(location);
+    }
+
+    private void Update()
+    {
+        enabled = false;
+        if (onInitCompleteEvent != null)
+            onInitCompleteEvent();
+    }
+}
