@@ -248,7 +248,7 @@ public static class SceneBuilder
 			return;
 		foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
 		{
-			if (field.IsNotSerialized || field.GetValue(o) != null)
+			if (field.IsDefined(typeof(NonSerializedAttribute), false) || field.GetValue(o) != null)
 				continue;
 			if (field.FieldType == typeof(string))
 				field.SetValue(o, string.Empty);
@@ -691,8 +691,8 @@ public static class SceneBuilder
 
 		// The mini-game windows: a background and close button shared by all, and one part per window.
 		GameObject miniGame = Ui("PopupWindowMiniGame", null, 0f, 0f);
-		miniGame.transform.localPosition = new Vector3(0f, 0f, 20f);
-		Box(miniGame, new Vector3(500f, 300f, 1f));
+		// Its collider lies behind its buttons and blocks touches to what is under the window.
+		Box(miniGame, new Vector3(500f, 300f, 1f)).center = new Vector3(0f, 0f, 20f);
 		GuiPopupWindowMiniGame miniGameWindow = miniGame.AddComponent<GuiPopupWindowMiniGame>();
 		s.PopupWindowMiniGame = miniGameWindow;
 		miniGameWindow.guiPopupWindow = window;

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: Component, Behaviour and MonoBehaviour (Invoke, coroutines).
-using System;
 using System.Collections;
 using System.Reflection;
 
@@ -53,11 +52,6 @@ namespace UnityEngine
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 
-		public Component GetComponent(Type type)
-		{
-			return m_gameObject.GetComponent(type);
-		}
-
 		public T GetComponent<T>()
 		{
 			return m_gameObject.GetComponent<T>();
@@ -76,11 +70,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>()
 		{
 			return m_gameObject.GetComponentsInChildren<T>();
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
-			return m_gameObject.GetComponentsInChildren<T>(includeInactive);
 		}
 
 		public void SendMessage(string methodName)
@@ -136,11 +125,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName)
 		{
 			Engine.s_invokes.RemoveAll(i => ReferenceEquals(i.m_target, this) && i.m_method == methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Engine.s_invokes.Exists(i => ReferenceEquals(i.m_target, this) && i.m_method == methodName);
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine)

@@ -151,23 +151,18 @@ namespace UnityEngine
 
 		public T[] GetComponentsInChildren<T>()
 		{
-			return GetComponentsInChildren<T>(false);
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
 			List<T> list = new List<T>();
-			Collect(this, list, includeInactive);
+			Collect(this, list);
 			return list.ToArray();
 		}
 
-		private static void Collect<T>(GameObject go, List<T> list, bool includeInactive)
+		private static void Collect<T>(GameObject go, List<T> list)
 		{
 			list.AddRange(go.GetComponents<T>());
 			foreach (Transform child in go.m_transform.m_children)
 			{
-				if (includeInactive || child.gameObject.m_activeSelf)
-					Collect(child.gameObject, list, includeInactive);
+				if (child.gameObject.m_activeSelf)
+					Collect(child.gameObject, list);
 			}
 		}
 

@@ -141,7 +141,6 @@ namespace UnityEngine
 		}
 	}
 
-	[RequireComponent(typeof(Rigidbody))]
 	public class Joint : Component
 	{
 		public Rigidbody connectedBody;

@@ -38,11 +38,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Transform root
-		{
-			get { return m_parent is null ? this : m_parent.root; }
-		}
-
 		public int childCount
 		{
 			get { return m_children.Count; }
@@ -132,26 +127,6 @@ namespace UnityEngine
 		public void Rotate(Vector3 eulerAngles)
 		{
 			m_localRotation = m_localRotation * Quaternion.Euler(eulerAngles);
-		}
-
-		public Vector3 TransformPoint(Vector3 point)
-		{
-			return position + rotation * point;
-		}
-
-		public Vector3 InverseTransformPoint(Vector3 point)
-		{
-			return Quaternion.Inverse(rotation) * (point - position);
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 	}
 }
