@@ -140,16 +140,29 @@ public class Player
 			MoneyBar.Instance.money, MoneyBar.Instance.moneyEarned, HeartButton.Instance.HeartCount, GuiSoundButton.Instance.IsSoundEnabled ? "on" : "off");
 		if (character != null)
 		{
-			text.AppendFormat(CultureInfo.InvariantCulture, "character {0} {1}  strength {2:0.#}/{3:0.#} ({4:0}%)  stuck weapons {5}{6}\n",
-				character.charState, character.charAnimStae, character.currStrength, character.strength, character.percentStrength,
-				character.stuckWeapons.Count, character.IsZeroStrength ? "  knocked out, back in " + character.guiTimer.currSecond + " s" : string.Empty);
+			List<string> playing = new List<string>();
+			foreach (AnimationState state in character.animation)
+			{
+				if (character.animation.IsPlaying(state.name))
+					playing.Add(state.name);
+			}
+			List<string> worn = new List<string>();
+			for (int i = 0; i < character.hatPivot.childCount; i++)
+				worn.Add(character.hatPivot.GetChild(i).name);
+			worn.Add("skin " + character.model.GetComponent<Renderer>().material.name);
+			text.AppendFormat(CultureInfo.InvariantCulture, "character {0} {1} playing {2}  strength {3:0.#}/{4:0.#} ({5:0}%){6}  stuck weapons {7}  wears {8}\n",
+				character.charState, character.charAnimStae, playing.Count > 0 ? string.Join(",", playing) : "nothing",
+				character.currStrength, character.strength, character.percentStrength,
+				character.IsZeroStrength ? " knocked out, back in " + character.guiTimer.currSecond + " s" : string.Empty,
+				character.stuckWeapons.Count, string.Join(", ", worn));
 		}
 		text.AppendFormat("weapon {0}  mode {1}  camera z {2:0.00} tilt {3:0.#}\n",
 			weapon != null ? weapon.name + " (" + weapon.type + ")" : "none", WeaponController.Instance.m_isSniperMode ? "sniper" : "normal",
 			Camera.main.transform.position.z, CameraController.Instance.transform.eulerAngles.x);
 		text.AppendLine("game " + (GameController.Instance.Type == GameController.GameType.GT_KICKING ? "kicking" : "ragdoll mini-game")
 			+ (GameController.Instance.State == GameController.GameState.GS_PAUSE ? " (paused)" : string.Empty)
-			+ (GameController.Instance.Type == GameController.GameType.GT_RAGDOLL ? "  score " + m_scene.RagdollMiniGame.scoreLabel.text + "  high score " + m_scene.RagdollMiniGame.Highscore : string.Empty));
+			+ (GameController.Instance.Type == GameController.GameType.GT_RAGDOLL ? "  score " + m_scene.RagdollMiniGame.scoreLabel.text
+				+ "  strength bar " + m_scene.RagdollMiniGame.heartSlider.sliderValue.ToString("0.00", CultureInfo.InvariantCulture) : string.Empty));
 		text.AppendLine("store " + (StoreController.Instance.IsHideStore ? "closed" : "open, tab " + OpenTabs(m_scene.Store.transform)));
 		text.AppendLine("popup " + OpenPopup());
 		if (m_scene.BriefingTasks != null)

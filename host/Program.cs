@@ -28,8 +28,8 @@ public static class Program
 		// The first frame: every Start runs.
 		Engine.Frame();
 		bool isQuit = false;
-		Engine.OpenedURL += url => Console.WriteLine("OpenURL " + url);
-		Engine.QuitRequested += () => { Console.WriteLine("Quit"); isQuit = true; };
+		// The engine prints OpenURL and Application.Quit itself; a quit ends the loop.
+		Engine.QuitRequested += () => isQuit = true;
 		Console.WriteLine("data in " + dataPath + ". " + Usage);
 
 		string line;

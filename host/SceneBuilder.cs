@@ -696,6 +696,7 @@ public static class SceneBuilder
 		GuiPopupWindowMiniGame miniGameWindow = miniGame.AddComponent<GuiPopupWindowMiniGame>();
 		s.PopupWindowMiniGame = miniGameWindow;
 		miniGameWindow.guiPopupWindow = window;
+		window.popupWindowMiniGame = miniGameWindow;
 		GameObject closeButton = Button("MiniGameCloseButton", miniGame.transform, 220f, 120f, miniGame, "CloseWindowWithDelay");
 		miniGameWindow.closeButton = closeButton;
 		miniGameWindow.basicObjects = new GameObject[] { Sprite(Ui("MiniGameWindowBackground", miniGame.transform, 0f, 0f), "window").gameObject, closeButton };
