@@ -180,7 +180,9 @@ public class Player
 			if (anchor.activeSelf)
 				anchors.Add(anchor.name.Replace("BannerAnchor", string.Empty));
 		}
-		text.AppendLine("banners " + string.Join(" ", anchors) + (Velvovex.AdServer.isInterstitialOpened ? "  interstitial open" : string.Empty));
+		UITexture icon = m_scene.Ui["HotLinkButton"].GetComponent<AdServerUIHotLinkButton>().ApplicationIconContainer;
+		text.AppendLine("banners " + string.Join(" ", anchors) + "  hot link icon " + (icon.material.mainTexture != null ? "loaded" : "none")
+			+ (Velvovex.AdServer.isInterstitialOpened ? "  interstitial open" : string.Empty));
 		text.Append("labels");
 		foreach (UILabel label in VisibleLabels())
 		{

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -53,9 +52,10 @@ public static class SceneBuilder
 	private static List<GameObject> m_created;
 	private static List<GameObject> m_prefabs;
 
-	public static string RepoRoot()
+	public static string RepoRoot([System.Runtime.CompilerServices.CallerFilePath] string source = "")
 	{
-		foreach (string start in new string[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+		// The build output may lie outside the repository (--artifacts-path); this file's own path does not.
+		foreach (string start in new string[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory(), Path.GetDirectoryName(source) })
 		{
 			for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
 			{
@@ -221,7 +221,7 @@ public static class SceneBuilder
 		weaponAudio.AddComponent<WeaponAudio>();
 		weaponAudio.AddComponent<AudioSource>().playOnAwake = false;
 		Obj("DecalSystem").AddComponent<DecalSystem.DecalSystem>();
-		Obj("SceneType").AddComponent<SceneType>().sceneType = SceneType.Type.ST_OBAMA;
+		Obj("SceneType").AddComponent<SceneType>();
 
 		CreateControllers();
 		BuildMiniGamePanel();
@@ -317,6 +317,9 @@ public static class SceneBuilder
 		colliders.bodyTop = Obj("BodyTop", null, new Vector3(0f, 3f, 0f), LayerLocation);
 		foreach (GameObject wall in new GameObject[] { colliders.bodyLeft, colliders.bodyRight, colliders.bodyTop })
 			Box(wall, Vector3.one);
+		// Thick and deep, so flung bodies do not pass through or around them.
+		colliders.thickness = 4f;
+		colliders.depth = 20f;
 		colliders.topFactor = 0.05f;
 		colliders.numLocationLayer = LayerLocation;
 
@@ -338,12 +341,11 @@ public static class SceneBuilder
 	private static CrossPromoController m_crossPromo;
 	private static RagdollMiniGameController m_ragdoll;
 	private static GuiMiniGamePanelController m_panel;
-	private static MoneyBar m_moneyBar;
-	private static HeartButton m_heartButton;
 	private static GameObject m_weaponModeButton;
 	private static GameObject m_miniGamesButton;
 	private static GameObject m_moreAppsButton;
 	private static GameObject m_ragdollGameButton;
+	private static GameObject m_buyMoneyButton;
 	private static Dictionary<string, GameObject> m_storeButtons;
 	private static GuiTabController m_firstTabs;
 	private static GuiTabController m_weaponTabs;
@@ -416,13 +418,8 @@ public static class SceneBuilder
 		m_weapons.layerChar = LayerChar;
 		m_weapons.layerWeaponNoCollideChar = LayerWeaponNoChar;
 		m_weapons.layerLocation = LayerLocation;
-		m_weapons.marginBorderLeft = 0.3f;
-		m_weapons.marginBorderRight = 0.3f;
-		m_weapons.marginBorderTop = 0.3f;
-		m_weapons.marginBorderBottom = 0.3f;
-		m_weapons.marginShotWeaponBorderLeft = 0.2f;
-		m_weapons.marginShotWeaponBorderRight = 0.2f;
-		m_weapons.marginShotWeaponBorderTop = 0.2f;
+		m_weapons.marginBorderLeft = m_weapons.marginBorderRight = m_weapons.marginBorderTop = m_weapons.marginBorderBottom = 0.3f;
+		m_weapons.marginShotWeaponBorderLeft = m_weapons.marginShotWeaponBorderRight = m_weapons.marginShotWeaponBorderTop = 0.2f;
 		m_weapons.createWeaponPositionZ = 2f;
 		m_weapons.m_maxLimitSniperDirection = new Vector3(0.5f, 0.5f, 0.5f);
 		m_weapons.m_minLimitSniperDirection = new Vector3(-0.5f, -0.5f, -1f);
@@ -489,19 +486,19 @@ public static class SceneBuilder
 	{
 		GameObject money = Ui("MoneyBar", null, 0f, 280f, 160f, 50f);
 		Sprite(money, "money_bar");
-		m_moneyBar = money.AddComponent<MoneyBar>();
-		m_moneyBar.startMoney = 100;
-		m_moneyBar.label = Label("MoneyLabel", money.transform, 20f, 0f);
-		m_moneyBar.shopButton = Ui("ShopIcon", money.transform, -60f, 0f);
-		Sprite(m_moneyBar.shopButton, "shop");
+		MoneyBar moneyBar = money.AddComponent<MoneyBar>();
+		moneyBar.startMoney = 100;
+		moneyBar.label = Label("MoneyLabel", money.transform, 20f, 0f);
+		moneyBar.shopButton = Ui("ShopIcon", money.transform, -60f, 0f);
+		Sprite(moneyBar.shopButton, "shop");
 
 		GameObject heart = Ui("HeartButton", null, 150f, 280f, 60f, 50f);
 		heart.AddComponent<UIButton>();
 		heart.AddComponent<UIButtonSound>();
 		heart.AddComponent<UIButtonScale>();
-		m_heartButton = heart.AddComponent<HeartButton>();
-		m_heartButton.lable = Label("HeartsLabel", heart.transform, 0f, 0f);
-		m_heartButton.background = Sprite(Ui("HeartSprite", heart.transform, 0f, 0f), "heart");
+		HeartButton heartButton = heart.AddComponent<HeartButton>();
+		heartButton.lable = Label("HeartsLabel", heart.transform, 0f, 0f);
+		heartButton.background = Sprite(Ui("HeartSprite", heart.transform, 0f, 0f), "heart");
 
 		GameObject sound = Button("SoundButton", null, 420f, 280f);
 		GuiSoundButton soundButton = sound.AddComponent<GuiSoundButton>();
@@ -632,8 +629,6 @@ public static class SceneBuilder
 		Label("BuyMoneyCaption", buyMoney.transform, 0f, 20f, "Buy coins");
 		m_buyMoneyButton = buyMoney;
 	}
-
-	private static GameObject m_buyMoneyButton;
 
 	// A tab button under its controller, and the page it shows (a sibling of the controller).
 	private static GameObject Tab(string name, GuiTabController controller, float x, float y)
@@ -804,8 +799,13 @@ public static class SceneBuilder
 	private static void BuildWeapons()
 	{
 		GameObject hitParticle = Prefab(Particle("HitParticle", 0.5f));
-		GameObject explosion = Prefab(Particle("ExplosionParticle", 1f));
+		// The explosion holder turns, and goes once its particles are done and gone.
+		GameObject explosion = Prefab(Obj("Explosion"));
+		explosion.AddComponent<ParticleSystem>().duration = 1f;
+		explosion.AddComponent<CFX_AutodestructWhenNoChildren>();
 		explosion.AddComponent<CFX2_AutoRotate>();
+		Particle("Flash", 0.3f).transform.parent = explosion.transform;
+		Particle("Smoke", 1f).transform.parent = explosion.transform;
 
 		// Thrown weapons are heavy, so the upward push WeaponController adds gives a short arc.
 		WeaponHitBehavior knife = Thrown<WeaponHitBehavior>("Knife", Weapon.WeaponType.WT_HIT, 5, 0, new Vector3(0.05f, 0.05f, 0.3f));
@@ -837,7 +837,7 @@ public static class SceneBuilder
 		bomb.damage = 30f;
 		bomb.time = 2.5f;
 		bomb.explodeRadius = 1.5f;
-		bomb.expPower = 400f;
+		bomb.expPower = 150f;
 		bomb.mask = (1 << LayerChar) | (1 << LayerWeapon) | (1 << LayerWeaponNoChar);
 		bomb.particle = explosion;
 		bomb.shotForce = 240f;
@@ -1017,9 +1017,11 @@ public static class SceneBuilder
 		{
 			GameObject go = Obj((string)b[0], root.transform, (Vector3)b[1], LayerChar);
 			Box(go, (Vector3)b[2]);
+			// Some drag stands in for the ground friction the plain physics lacks.
 			bodies.Add(Body(go, (float)b[3], true));
+			bodies[bodies.Count - 1].drag = 2f;
 			CharacterBone characterBone = go.AddComponent<CharacterBone>();
-			characterBone.minImpactForce = 15f;
+			characterBone.minImpactForce = 5f;
 			characterBone.powerDamage = (string)b[0] == "Head" ? 2f : 1f;
 			characterBone.minImpactForcePlaySpark = 30f;
 			characterBone.boneDecalSide = CharacterBone.BoneDecalSide.BDS_CUBE_SIDE;

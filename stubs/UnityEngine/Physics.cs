@@ -198,6 +198,8 @@ namespace UnityEngine
 		{
 			public Rigidbody connected;
 			public Vector3 offset;
+			// Velocity of the connected body relative to the joint's own at the start of the step.
+			public Vector3 relativeVelocity;
 		}
 
 		private struct Pair : IEquatable<Pair>
@@ -372,6 +374,11 @@ namespace UnityEngine
 			return body != null && !body.isKinematic && IsLive(body);
 		}
 
+		private static Vector3 Velocity(Rigidbody body)
+		{
+			return IsMoving(body) ? body.velocity : Vector3.zero;
+		}
+
 		private static float InverseMass(Rigidbody body)
 		{
 			return IsMoving(body) ? 1f / (body.mass > 0f ? body.mass : 1f) : 0f;
@@ -430,7 +437,7 @@ namespace UnityEngine
 			{
 				if (IsLive(joint))
 				{
-					Anchor(joint);
+					Anchor(joint).relativeVelocity = Velocity(joint.connectedBody) - Velocity(joint.GetComponent<Rigidbody>());
 				}
 			}
 			List<Rigidbody> bodies = new List<Rigidbody>();
@@ -482,38 +489,52 @@ namespace UnityEngine
 			return state;
 		}
 
+		// Joints are solved in several passes, so a chain of joints (a rope end between a pinned end
+		// and a heavier bone) holds together within one step.
 		private static void SolveJoints(float dt)
 		{
+			List<Joint> joints = new List<Joint>();
 			foreach (Joint joint in Engine.Active<Joint>())
 			{
-				if (!IsLive(joint))
+				if (IsLive(joint))
 				{
-					continue;
+					joints.Add(joint);
 				}
-				Rigidbody own = joint.GetComponent<Rigidbody>();
-				Rigidbody other = joint.connectedBody != null ? joint.connectedBody : null;
-				JointState state = Anchor(joint);
-				Vector3 error = other != null ? other.transform.position - joint.transform.position - state.offset : state.offset - joint.transform.position;
-				float invOwn = InverseMass(own);
-				float invOther = InverseMass(other);
-				float inv = invOwn + invOther;
-				if (inv <= 0f || error.sqrMagnitude < 1E-12f)
+			}
+			for (int pass = 0; pass < 20; pass++)
+			{
+				for (int i = 0; i < joints.Count; i++)
 				{
-					continue;
-				}
-				if (error.magnitude / (dt * dt) / inv > joint.breakForce)
-				{
-					s_joints.Remove(joint);
-					Object.Destroy(joint);
-					continue;
-				}
-				if (invOther > 0f)
-				{
-					Shift(other, error * (-invOther / inv), dt);
-				}
-				if (invOwn > 0f)
-				{
-					Shift(own, error * (invOwn / inv), dt);
+					Joint joint = joints[i];
+					Rigidbody own = joint.GetComponent<Rigidbody>();
+					Rigidbody other = joint.connectedBody != null ? joint.connectedBody : null;
+					JointState state = Anchor(joint);
+					Vector3 error = other != null ? other.transform.position - joint.transform.position - state.offset : state.offset - joint.transform.position;
+					float invOwn = InverseMass(own);
+					float invOther = InverseMass(other);
+					float inv = invOwn + invOther;
+					if (inv <= 0f || error.sqrMagnitude < 1E-12f)
+					{
+						continue;
+					}
+					// The pull it takes to hold the bodies' weight and to stop them moving apart as they
+					// did at the start of the step; following a moving anchor does not count.
+					float separation = Mathf.Max(0f, Vector3.Dot(state.relativeVelocity, error.normalized));
+					if (pass == 0 && (gravity.magnitude + separation / dt) / inv > joint.breakForce)
+					{
+						s_joints.Remove(joint);
+						Object.Destroy(joint);
+						joints.RemoveAt(i--);
+						continue;
+					}
+					if (invOther > 0f)
+					{
+						Shift(other, error * (-invOther / inv), dt);
+					}
+					if (invOwn > 0f)
+					{
+						Shift(own, error * (invOwn / inv), dt);
+					}
 				}
 			}
 		}

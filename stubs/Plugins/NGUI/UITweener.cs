@@ -1,4 +1,4 @@
-// Stand-in for the NGUI plug-in: tweens (UITweener base, TweenPosition, TweenColor) played forward or back over scaled time.
+// Stand-in for the NGUI plug-in: tweens (UITweener base, TweenPosition, TweenColor) played forward or back over real (or scaled) time.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
@@ -6,6 +6,8 @@ public abstract class UITweener : MonoBehaviour
     public float duration = 1f;
     public GameObject eventReceiver;
     public string callWhenFinished;
+    // As in NGUI, tweens run on real time by default, so they still play while the game is paused.
+    public bool ignoreTimeScale = true;
 
     // 0 at from, 1 at to; idle (direction 0) until Play.
     private float m_factor;
@@ -23,7 +25,7 @@ public abstract class UITweener : MonoBehaviour
     {
         if (m_direction == 0f)
             return;
-        m_factor += duration > 0f ? m_direction * Time.deltaTime / duration : m_direction;
+        m_factor += duration > 0f ? m_direction * (ignoreTimeScale ? Engine.FrameTime : Time.deltaTime) / duration : m_direction;
         bool isFinished = m_direction > 0f ? m_factor >= 1f : m_factor <= 0f;
         if (isFinished)
             m_factor = m_direction > 0f ? 1f : 0f;
