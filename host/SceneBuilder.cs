@@ -230,6 +230,7 @@ public static class SceneBuilder
 		BuildPopups();
 		BuildBriefing();
 		WireControllers();
+		BuildUiCamera();
 
 		// Unity's serializer never leaves a serialized string, array or list null.
 		foreach (GameObject go in m_created)
@@ -276,8 +277,9 @@ public static class SceneBuilder
 
 		CameraController cameraController = rig.AddComponent<CameraController>();
 		cameraController.m_turnTransform = turn.transform;
-		cameraController.m_minPosition = new Vector3(-1.5f, 0f, 3.5f);
-		cameraController.m_maxPosition = new Vector3(1.5f, 0f, 9f);
+		// x runs from screen left to screen right, which is world +x to -x here, as the follow expects.
+		cameraController.m_minPosition = new Vector3(1.5f, 0f, 3.5f);
+		cameraController.m_maxPosition = new Vector3(-1.5f, 0f, 9f);
 		cameraController.m_distantionToTurnCamera = 1f;
 		cameraController.m_minAngle = 15f;
 		cameraController.m_maxAngle = 345f;
@@ -291,7 +293,13 @@ public static class SceneBuilder
 		init.nearClip = 0.3f;
 		init.farClip = 100f;
 
-		// The UI camera: orthographic, one unit per pixel, seeing only the UI layer.
+		m_uiRoot = Obj("UIRoot", null, UiOrigin, LayerUi).transform;
+	}
+
+	// The UI camera: orthographic, one unit per pixel, seeing only the UI layer. Created last, so it turns a
+	// touch into clicks after the game's scripts have seen that touch (a store opened by a click stays open).
+	private static void BuildUiCamera()
+	{
 		GameObject ui = Obj("UICamera", null, UiOrigin + new Vector3(0f, 0f, -500f), LayerUi);
 		ui.tag = "UICamera";
 		s.UiCamera = ui.AddComponent<Camera>();
@@ -302,7 +310,7 @@ public static class SceneBuilder
 		s.UiCamera.cullingMask = 1 << LayerUi;
 		s.UiCamera.depth = 1f;
 		ui.AddComponent<UICamera>();
-		m_uiRoot = Obj("UIRoot", null, UiOrigin, LayerUi).transform;
+		m_mocean.uiCamera = s.UiCamera;
 	}
 
 	private static void BuildWorld()
@@ -443,7 +451,6 @@ public static class SceneBuilder
 			s.BannerAnchors[i] = Ui(anchorNames[i], anchors.transform, 0f, 0f);
 			s.BannerAnchors[i].SetActive(i == 0);
 		}
-		m_mocean.uiCamera = s.UiCamera;
 		m_mocean.m_bannerAnchorClosedStore = s.BannerAnchors[0];
 		m_mocean.m_bannerAnchorShowedStore = s.BannerAnchors[1];
 		m_mocean.m_bannerAnchorRagdollGame = s.BannerAnchors[2];
@@ -807,7 +814,8 @@ public static class SceneBuilder
 		Particle("Flash", 0.3f).transform.parent = explosion.transform;
 		Particle("Smoke", 1f).transform.parent = explosion.transform;
 
-		// Thrown weapons are heavy, so the upward push WeaponController adds gives a short arc.
+		// Thrown weapons are heavy, so the upward push WeaponController adds gives an arc that comes
+		// down on the character.
 		WeaponHitBehavior knife = Thrown<WeaponHitBehavior>("Knife", Weapon.WeaponType.WT_HIT, 5, 0, new Vector3(0.05f, 0.05f, 0.3f));
 		knife.damage = 10f;
 		knife.forceHit = 300f;
@@ -901,7 +909,7 @@ public static class SceneBuilder
 		if (size != Vector3.zero)
 		{
 			Box(go, size);
-			Body(go, 30f);
+			Body(go, 50f);
 		}
 		Prefab(go, "Weapons");
 		s.Weapons[name] = weapon;

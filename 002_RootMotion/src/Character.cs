@@ -221,9 +221,13 @@ public class Character : MonoBehaviour
 		}
 	}
 	
+	// A hit on a bone is an attack; the tutorial's third attack then deals its 100 through
+	// Damage(float), which does not count as another one.
 	public void Damage(CharacterBone bone, float damage, Vector3 point, Vector3 direction)
 	{
 		Damage(damage);
+		if (notyfiCharacterAttacked != null)
+			notyfiCharacterAttacked();
 	}
 	
 	public void Damage(float damage)
@@ -245,10 +249,6 @@ public class Character : MonoBehaviour
 				m_characterAudio.PlayHit();
 			}
 		}
-		
-		// Raised last: a handler may deal damage again (the tutorial's third attack).
-		if (notyfiCharacterAttacked != null)
-			notyfiCharacterAttacked();
 	}
 	
 	public void DamageWithoutEvents(float damage, Vector3 point, CharacterBone bone)

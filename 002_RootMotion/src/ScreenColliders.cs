@@ -18,7 +18,7 @@ public class ScreenColliders : Singleton<ScreenColliders>
 	public float topFactor;
 	public int numLocationLayer;
 	public float thickness = 1.0f;
-	public float depth = 2.0f;
+	public float depth = 10.0f;
 
 	private void Start()
 	{

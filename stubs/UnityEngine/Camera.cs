@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Screen and Camera projections (perspective and orthographic).
-using System;
-
 namespace UnityEngine
 {
 	public static class Screen
@@ -71,11 +69,6 @@ namespace UnityEngine
 		public Vector3 ScreenToWorldPoint(Vector3 position)
 		{
 			return ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z));
-		}
-
-		public Vector3 ScreenToViewportPoint(Vector3 position)
-		{
-			return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
 		}
 
 		public Ray ScreenPointToRay(Vector3 position)

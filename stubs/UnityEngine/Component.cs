@@ -34,12 +34,6 @@ namespace UnityEngine
 			get { return m_gameObject; }
 		}
 
-		public string tag
-		{
-			get { return m_gameObject.tag; }
-			set { m_gameObject.tag = value; }
-		}
-
 		public bool active
 		{
 			get { return m_gameObject.activeInHierarchy; }
@@ -57,11 +51,6 @@ namespace UnityEngine
 			return m_gameObject.GetComponent<T>();
 		}
 
-		public T[] GetComponents<T>()
-		{
-			return m_gameObject.GetComponents<T>();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return m_gameObject.GetComponentInChildren<T>();
@@ -72,24 +61,9 @@ namespace UnityEngine
 			return m_gameObject.GetComponentsInChildren<T>();
 		}
 
-		public void SendMessage(string methodName)
-		{
-			m_gameObject.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			m_gameObject.SendMessage(methodName, value);
-		}
-
 		public void SendMessage(string methodName, SendMessageOptions options)
 		{
 			m_gameObject.SendMessage(methodName, options);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			m_gameObject.SendMessage(methodName, value, options);
 		}
 	}
 
@@ -115,11 +89,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time)
 		{
 			Engine.s_invokes.Add(new Engine.PendingInvoke(this, methodName, Time.s_time + time));
-		}
-
-		public void CancelInvoke()
-		{
-			Engine.s_invokes.RemoveAll(i => ReferenceEquals(i.m_target, this));
 		}
 
 		public void CancelInvoke(string methodName)
@@ -150,11 +119,6 @@ namespace UnityEngine
 				if (ReferenceEquals(co.m_owner, this) && co.m_method == methodName)
 					Engine.StopCoroutine(co);
 			}
-		}
-
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this);
 		}
 	}
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
 	public enum NetworkReachability
 	{
 		NotReachable,
-		ReachableViaCarrierDataNetwork,
 		ReachableViaLocalAreaNetwork
 	}
 
@@ -109,11 +108,6 @@ namespace UnityEngine
 	{
 		private byte[] m_bytes;
 
-		public TextAsset(string text)
-		{
-			m_bytes = Encoding.UTF8.GetBytes(text ?? "");
-		}
-
 		internal TextAsset(byte[] bytes)
 		{
 			m_bytes = bytes;
@@ -122,11 +116,6 @@ namespace UnityEngine
 		public string text
 		{
 			get { return WWW.Decode(m_bytes); }
-		}
-
-		public byte[] bytes
-		{
-			get { return m_bytes; }
 		}
 	}
 
@@ -233,7 +222,6 @@ namespace UnityEngine
 	public class WWW : IDisposable
 	{
 		private static HttpClient s_client;
-		private readonly string m_url;
 		private readonly long m_frame;
 		private readonly Task m_task;
 		private byte[] m_bytes;
@@ -242,7 +230,6 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			m_url = url;
 			m_frame = Engine.s_totalFrames;
 			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
@@ -288,11 +275,6 @@ namespace UnityEngine
 				return "";
 			using (StreamReader reader = new StreamReader(new MemoryStream(bytes), Encoding.UTF8, true))
 				return reader.ReadToEnd();
-		}
-
-		public string url
-		{
-			get { return m_url; }
 		}
 
 		public bool isDone

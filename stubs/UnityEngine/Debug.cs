@@ -6,17 +6,8 @@ namespace UnityEngine
 {
 	public struct Rect
 	{
-		public float x;
-		public float y;
-		public float width;
-		public float height;
-
 		public Rect(float x, float y, float width, float height)
 		{
-			this.x = x;
-			this.y = y;
-			this.width = width;
-			this.height = height;
 		}
 	}
 
@@ -25,11 +16,6 @@ namespace UnityEngine
 		public static void Log(object message)
 		{
 			Engine.Log(message == null ? "Null" : message.ToString());
-		}
-
-		public static void Log(object message, Object context)
-		{
-			Log(message);
 		}
 
 		public static void LogWarning(object message)
@@ -45,11 +31,6 @@ namespace UnityEngine
 		public static void LogError(object message)
 		{
 			Engine.Log("Error: " + (message == null ? "Null" : message.ToString()));
-		}
-
-		public static void LogError(object message, Object context)
-		{
-			LogError(message);
 		}
 
 		public static void LogException(Exception exception)

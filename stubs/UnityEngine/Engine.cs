@@ -203,9 +203,12 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
+		// Like the mobile players, prefs are written when the app goes to the background, where it may be killed.
 		public static void Pause(bool paused)
 		{
 			SendToAll("OnApplicationPause", paused, true);
+			if (paused)
+				PlayerPrefs.Save();
 		}
 
 		internal static List<T> Active<T>() where T : Component

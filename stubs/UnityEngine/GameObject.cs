@@ -61,9 +61,7 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 
 		public void SetActive(bool value)
 		{
@@ -164,16 +162,6 @@ namespace UnityEngine
 				if (child.gameObject.m_activeSelf)
 					Collect(child.gameObject, list);
 			}
-		}
-
-		public void SendMessage(string methodName)
-		{
-			Engine.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			Engine.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, SendMessageOptions options)

@@ -18,7 +18,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Texture mainTexture;
-		public Color color = Color.white;
 
 		public Material()
 		{
@@ -29,9 +28,6 @@ namespace UnityEngine
 	{
 		protected int m_width;
 		protected int m_height;
-
-		public int width { get { return m_width; } }
-		public int height { get { return m_height; } }
 	}
 
 	public class Texture2D : Texture
@@ -164,7 +160,6 @@ namespace UnityEngine
 		public float volume = 1f;
 		public bool loop;
 		public float pitch = 1f;
-		public bool mute;
 		public bool playOnAwake = true;
 		private bool m_playing;
 		private float m_startTime;
@@ -218,8 +213,6 @@ namespace UnityEngine
 		private float m_startTime;
 		private bool m_playing;
 
-		public float weight = 1f;
-
 		internal AnimationState(AnimationClip clip, string name)
 		{
 			m_clip = clip;
@@ -231,7 +224,6 @@ namespace UnityEngine
 			return (AnimationState)MemberwiseClone();
 		}
 
-		public AnimationClip clip { get { return m_clip; } }
 		public string name { get { return m_name; } }
 		public float length { get { return m_clip != null ? m_clip.length : 0f; } }
 
@@ -328,21 +320,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isPlaying
-		{
-			get
-			{
-				foreach (AnimationState state in States())
-				{
-					if (state.enabled)
-					{
-						return true;
-					}
-				}
-				return false;
-			}
-		}
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			List<AnimationState> states = States();
@@ -354,11 +331,6 @@ namespace UnityEngine
 		{
 			AnimationState state = this[name];
 			return state != null && state.enabled;
-		}
-
-		public bool Play()
-		{
-			return clip != null && Play(clip.name);
 		}
 
 		public bool Play(string animation)
@@ -424,6 +396,12 @@ namespace UnityEngine
 			get { return !isPlaying; }
 		}
 
+		// Play On Awake, Unity's default: a system starts when its object comes alive (instantiated or activated).
+		private void OnEnable()
+		{
+			Play(false);
+		}
+
 		public void Play()
 		{
 			Play(true);
@@ -439,11 +417,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Stop()
-		{
-			Stop(true);
-		}
-
 		public void Stop(bool withChildren)
 		{
 			m_playing = false;
@@ -451,11 +424,6 @@ namespace UnityEngine
 			{
 				ForChildren(transform, false);
 			}
-		}
-
-		public bool IsAlive()
-		{
-			return IsAlive(true);
 		}
 
 		public bool IsAlive(bool withChildren)

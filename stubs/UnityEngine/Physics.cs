@@ -36,20 +36,10 @@ namespace UnityEngine
 			}
 		}
 
-		public void AddForceAtPosition(Vector3 force, Vector3 position)
-		{
-			AddForceAtPosition(force, position, ForceMode.Force);
-		}
-
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
 		{
 			AddForce(force, mode);
 			AddTorque(Vector3.Cross(position - transform.position, force), mode);
-		}
-
-		public void AddTorque(Vector3 torque)
-		{
-			AddTorque(torque, ForceMode.Force);
 		}
 
 		public void AddTorque(Vector3 torque, ForceMode mode)
@@ -58,11 +48,6 @@ namespace UnityEngine
 			{
 				angularVelocity += Change(torque, mode);
 			}
-		}
-
-		public void AddRelativeTorque(Vector3 torque)
-		{
-			AddRelativeTorque(torque, ForceMode.Force);
 		}
 
 		public void AddRelativeTorque(Vector3 torque, ForceMode mode)
@@ -145,7 +130,6 @@ namespace UnityEngine
 	{
 		public Rigidbody connectedBody;
 		public float breakForce = Mathf.Infinity;
-		public float breakTorque = Mathf.Infinity;
 	}
 
 	public class CharacterJoint : Joint
@@ -156,36 +140,26 @@ namespace UnityEngine
 	{
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
-		public Collider thisCollider { get; set; }
-		public Collider otherCollider { get; set; }
 	}
 
 	public class Collision
 	{
 		public Collider collider { get; set; }
-		public Rigidbody rigidbody { get; set; }
 		public ContactPoint[] contacts { get; set; }
-		public Vector3 relativeVelocity { get; set; }
 		public Vector3 impactForceSum { get; set; }
-		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public struct RaycastHit
 	{
 		public Collider collider { get; set; }
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public static class Physics
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = -1;
 
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
@@ -276,16 +250,6 @@ namespace UnityEngine
 			return hits.Count > 0;
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(new Ray(origin, direction), maxDistance, layerMask);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-		}
-
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			return Cast(ray, 0f, maxDistance, layerMask).ToArray();
@@ -346,13 +310,6 @@ namespace UnityEngine
 				hit.distance = tmin;
 				Vector3 p = ray.GetPoint(tmin);
 				hit.point = radius > 0f ? Vector3.Min(Vector3.Max(p, box.min), box.max) : p;
-				Vector3 n = -d;
-				if (axis >= 0)
-				{
-					n = Vector3.zero;
-					n[axis] = d[axis] > 0f ? -1f : 1f;
-				}
-				hit.normal = n;
 				hits.Add(hit);
 			}
 			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
@@ -612,8 +569,8 @@ namespace UnityEngine
 						Vector3 vb = IsMoving(bodies[j]) ? bodies[j].velocity : Vector3.zero;
 						float mass = !IsMoving(bodies[j]) || (IsMoving(bodies[i]) && va.sqrMagnitude >= vb.sqrMagnitude) ? bodies[i].mass : bodies[j].mass;
 						Vector3 point = (lo + hi) * 0.5f;
-						contacts.Add(new Contact { self = a, message = "OnCollisionEnter", argument = MakeCollision(a, b, bodies[j], point, normal, va - vb, mass) });
-						contacts.Add(new Contact { self = b, message = "OnCollisionEnter", argument = MakeCollision(b, a, bodies[i], point, -normal, vb - va, mass) });
+						contacts.Add(new Contact { self = a, message = "OnCollisionEnter", argument = MakeCollision(b, point, normal, va - vb, mass) });
+						contacts.Add(new Contact { self = b, message = "OnCollisionEnter", argument = MakeCollision(a, point, -normal, vb - va, mass) });
 					}
 					if (touching && bodies[j] == null && IsMoving(bodies[i]))
 					{
@@ -643,18 +600,14 @@ namespace UnityEngine
 			}
 		}
 
-		private static Collision MakeCollision(Collider self, Collider other, Rigidbody otherBody, Vector3 point, Vector3 normal, Vector3 relative, float mass)
+		private static Collision MakeCollision(Collider other, Vector3 point, Vector3 normal, Vector3 relative, float mass)
 		{
 			Collision collision = new Collision();
 			collision.collider = other;
-			collision.rigidbody = otherBody;
 			ContactPoint contact = new ContactPoint();
 			contact.point = point;
 			contact.normal = normal;
-			contact.thisCollider = self;
-			contact.otherCollider = other;
 			collision.contacts = new ContactPoint[] { contact };
-			collision.relativeVelocity = relative;
 			collision.impactForceSum = relative * mass;
 			return collision;
 		}
@@ -669,6 +622,12 @@ namespace UnityEngine
 			if (into < 0f)
 			{
 				body.velocity -= normal * into;
+			}
+			// A body resting on a floor loses its sliding and spinning speed to friction.
+			if (normal.y > 0.5f)
+			{
+				body.velocity = new Vector3(body.velocity.x * 0.8f, body.velocity.y, body.velocity.z * 0.8f);
+				body.angularVelocity *= 0.8f;
 			}
 		}
 	}

@@ -7,13 +7,10 @@ namespace UnityEngine
 		internal static double s_realTime;
 		private static float s_timeScale = 1f;
 		private static float s_deltaTime;
-		private static int s_frameCount;
 
 		public static float time { get { return (float)s_time; } }
 		public static float deltaTime { get { return s_deltaTime; } }
-		public static float fixedDeltaTime { get { return Engine.FrameTime; } }
 		public static float realtimeSinceStartup { get { return (float)s_realTime; } }
-		public static int frameCount { get { return s_frameCount; } }
 
 		public static float timeScale
 		{
@@ -23,7 +20,6 @@ namespace UnityEngine
 
 		internal static void Advance()
 		{
-			s_frameCount++;
 			s_deltaTime = Engine.FrameTime * s_timeScale;
 			s_time += s_deltaTime;
 			s_realTime += Engine.FrameTime;
@@ -35,7 +31,6 @@ namespace UnityEngine
 			s_realTime = 0;
 			s_timeScale = 1f;
 			s_deltaTime = 0f;
-			s_frameCount = 0;
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -16,11 +15,11 @@ public abstract class PartTest : GameTest
 	// A later run on saved data that holds the given int prefs.
 	protected void StartWith(params object[] prefs)
 	{
-		Save(prefs);
+		SavePrefs(prefs);
 		Start();
 	}
 
-	private void Save(object[] prefs)
+	protected void SavePrefs(params object[] prefs)
 	{
 		Engine.Reset(DataPath);
 		for (int i = 0; i < prefs.Length; i += 2)
@@ -31,7 +30,7 @@ public abstract class PartTest : GameTest
 	// A later run with no internet from the first frame on.
 	protected void StartOffline()
 	{
-		Save(new object[] { "WasBriefing", 1 });
+		SavePrefs("WasBriefing", 1);
 		Scene = SceneBuilder.Load(DataPath);
 		Engine.InternetReachable = false;
 		Player = new Player(Scene);
@@ -80,6 +79,6 @@ public abstract class PartTest : GameTest
 		for (int i = 0; i < 200 && Scene.PopupWindowMiniGame.currentWindowName != "ragdoll_result"; i++)
 			Player.Wait(1f);
 		Assert.Equal("ragdoll_result", Scene.PopupWindowMiniGame.currentWindowName);
-		Player.Wait(2f);
+		Player.Wait(6f);
 	}
 }

@@ -7,16 +7,12 @@ namespace P31
 {
     public class IAPProduct
     {
-        public string productId;
-        public string price;
     }
 
     public static class IAP
     {
-        // For tests only: when true, purchases succeed and GoogleIAB.queryInventory lists what was bought.
+        // For tests only: when true, purchases succeed.
         public static bool testPurchasesSucceed;
-
-        internal static List<string> m_owned = new List<string>();
 
         public static void init(string androidPublicKey)
         {
@@ -26,17 +22,14 @@ namespace P31
         {
             List<IAPProduct> products = new List<IAPProduct>();
             foreach (string sku in androidSkus)
-                products.Add(new IAPProduct { productId = sku, price = string.Empty });
+                products.Add(new IAPProduct());
             completionHandler(products);
         }
 
         // The answer comes in the next frame, as the store's would.
         public static void purchaseConsumableProduct(string productId, Action<bool> completionHandler)
         {
-            bool succeeded = testPurchasesSucceed;
-            if (succeeded)
-                m_owned.Add(productId);
-            new GameObject("IAP purchase").AddComponent<PurchaseAnswer>().Set(completionHandler, succeeded);
+            new GameObject("IAP purchase").AddComponent<PurchaseAnswer>().Set(completionHandler, testPurchasesSucceed);
         }
 
         private class PurchaseAnswer : MonoBehaviour

@@ -1,0 +1,60 @@
+using System;
+using UnityEngine;
+
+// A later run on prefs saved as an earlier run would leave them, with a fixed random sequence.
+public abstract class PlayTest : GameTest
+{
+	protected Character Character
+	{
+		get { return CharacterChangeController.Instance.CurrentCharacter; }
+	}
+
+	// prefs: key, value pairs (int or string).
+	protected void StartSaved(params object[] prefs)
+	{
+		Engine.Reset(DataPath);
+		PlayerPrefs.SetInt("WasBriefing", 1);
+		for (int i = 0; i < prefs.Length; i += 2)
+		{
+			if (prefs[i + 1] is int)
+				PlayerPrefs.SetInt((string)prefs[i], (int)prefs[i + 1]);
+			else
+				PlayerPrefs.SetString((string)prefs[i], (string)prefs[i + 1]);
+		}
+		PlayerPrefs.Save();
+		Start();
+		UnityEngine.Random.InitState(7);
+	}
+
+	protected static T[] All<T>() where T : Component
+	{
+		return (T[])UnityEngine.Object.FindObjectsOfType(typeof(T));
+	}
+
+	protected static Transform Child(Transform parent, string name)
+	{
+		for (int i = 0; i < parent.childCount; i++)
+		{
+			if (parent.GetChild(i).name == name)
+				return parent.GetChild(i);
+		}
+		return null;
+	}
+
+	protected static Vector3 ScreenOf(Transform t)
+	{
+		return Camera.main.WorldToScreenPoint(t.position);
+	}
+
+	// Waits up to the given seconds until the condition holds; true when it did.
+	protected static bool WaitFor(Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds; t += Engine.FrameTime)
+		{
+			if (condition())
+				return true;
+			Engine.Frame();
+		}
+		return condition();
+	}
+}
