@@ -39,6 +39,20 @@ public abstract class GameTest : IDisposable
 		Engine.Frame();
 	}
 
+	// Fresh saved data holding the given prefs: key, value pairs (int or string).
+	protected void SavePrefs(params object[] prefs)
+	{
+		Engine.Reset(DataPath);
+		for (int i = 0; i < prefs.Length; i += 2)
+		{
+			if (prefs[i + 1] is int)
+				PlayerPrefs.SetInt((string)prefs[i], (int)prefs[i + 1]);
+			else
+				PlayerPrefs.SetString((string)prefs[i], (string)prefs[i + 1]);
+		}
+		PlayerPrefs.Save();
+	}
+
 	// Quits the running game and starts it again on the same saved data.
 	protected void Restart()
 	{

@@ -12,19 +12,11 @@ public abstract class PartTest : GameTest
 		get { return MoneyBar.Instance.money; }
 	}
 
-	// A later run on saved data that holds the given int prefs.
+	// A later run on saved data that holds the given prefs.
 	protected void StartWith(params object[] prefs)
 	{
 		SavePrefs(prefs);
 		Start();
-	}
-
-	protected void SavePrefs(params object[] prefs)
-	{
-		Engine.Reset(DataPath);
-		for (int i = 0; i < prefs.Length; i += 2)
-			PlayerPrefs.SetInt((string)prefs[i], (int)prefs[i + 1]);
-		PlayerPrefs.Save();
 	}
 
 	// A later run with no internet from the first frame on.

@@ -9,19 +9,9 @@ public abstract class PlayTest : GameTest
 		get { return CharacterChangeController.Instance.CurrentCharacter; }
 	}
 
-	// prefs: key, value pairs (int or string).
 	protected void StartSaved(params object[] prefs)
 	{
-		Engine.Reset(DataPath);
-		PlayerPrefs.SetInt("WasBriefing", 1);
-		for (int i = 0; i < prefs.Length; i += 2)
-		{
-			if (prefs[i + 1] is int)
-				PlayerPrefs.SetInt((string)prefs[i], (int)prefs[i + 1]);
-			else
-				PlayerPrefs.SetString((string)prefs[i], (string)prefs[i + 1]);
-		}
-		PlayerPrefs.Save();
+		SavePrefs(prefs);
 		Start();
 		UnityEngine.Random.InitState(7);
 	}
