@@ -20,12 +20,12 @@ namespace Velvovex
         {
             private const string LOCATION = "Default";
 
-            static Action<bool> m_onClose;
-            static bool m_moreAppsClosed;
+            static Action<bool> onCloseCallback;
+            static bool moreAppsClosed;
 
             public static void OpenInterstitial(Action<bool> onClose)
             {
-                m_onClose = onClose;
+                onCloseCallback = onClose;
                 ChartboostManager.didFailToLoadInterstitialEvent += OnFailToLoadInterstitial;
                 Chartboost.ShowInterstitial(LOCATION);
             }
@@ -34,12 +34,12 @@ namespace Velvovex
             {
                 ChartboostManager.didFailToLoadInterstitialEvent -= OnFailToLoadInterstitial;
                 ChartboostManager.didFailToLoadMoreAppsEvent -= OnMoreAppsClosed;
-                m_onClose = null;
+                onCloseCallback = null;
             }
 
             public static bool CanCloseMoreApps()
             {
-                return m_moreAppsClosed;
+                return moreAppsClosed;
             }
 
             public static void OpenMoreApps()
@@ -51,8 +51,8 @@ namespace Velvovex
             static void OnFailToLoadInterstitial(string location)
             {
                 ChartboostManager.didFailToLoadInterstitialEvent -= OnFailToLoadInterstitial;
-                Action<bool> onClose = m_onClose;
-                m_onClose = null;
+                Action<bool> onClose = onCloseCallback;
+                onCloseCallback = null;
                 if (onClose != null)
                     onClose(false);
             }
@@ -60,17 +60,17 @@ namespace Velvovex
             static void OnMoreAppsClosed()
             {
                 ChartboostManager.didFailToLoadMoreAppsEvent -= OnMoreAppsClosed;
-                m_moreAppsClosed = true;
+                moreAppsClosed = true;
             }
         }
 
         public static class AdBuddizHelper
         {
-            static Action<bool> m_onClose;
+            static Action<bool> onCloseCallback;
 
             public static void OpenInterstitial(Action<bool> onClose)
             {
-                m_onClose = onClose;
+                onCloseCallback = onClose;
                 AdBuddizManager.didFailToShowAd += OnFailToShowAd;
                 AdBuddizManager.didHideAd += OnHideAd;
                 AdBuddizBinding.showAd();
@@ -90,8 +90,8 @@ namespace Velvovex
             {
                 AdBuddizManager.didFailToShowAd -= OnFailToShowAd;
                 AdBuddizManager.didHideAd -= OnHideAd;
-                Action<bool> onClose = m_onClose;
-                m_onClose = null;
+                Action<bool> onClose = onCloseCallback;
+                onCloseCallback = null;
                 if (onClose != null)
                     onClose(shown);
             }

@@ -15,16 +15,18 @@ public class AudioSystem : Singleton<AudioSystem>
 
 	public void Play(AudioSource source)
 	{
-		if (m_isEnabled && source != null)
+		if (m_isEnabled)
+		{
 			source.Play();
+		}
 	}
 
 	public void Play(AudioSource source, bool isRestart, bool isLoop)
 	{
-		if (source == null)
-			return;
 		source.loop = isLoop;
 		if (isRestart || !source.isPlaying)
+		{
 			Play(source);
+		}
 	}
 }

@@ -13,7 +13,9 @@ public class CamFollow : MonoBehaviour
 	private void LateUpdate()
 	{
 		if (target == null || !m_followPosition)
+		{
 			return;
+		}
 
 		transform.position = Vector3.Lerp(transform.position, target.position + offset, Time.deltaTime * followSpeed);
 	}

@@ -59,8 +59,8 @@ public class Character : MonoBehaviour
 	
 	public event System.Action notyfiCharacterAttacked;
 	
-	private const int k_maxFingers = 15;
-	private static bool s_isBriefingStarted;
+	private const int maxFingers = 15;
+	private static bool isBriefingStarted;
 	
 	private CharState m_charState = CharState.CS_NORMAL;
 	private CharAnimState m_charAnimState = CharAnimState.CAS_IDLE;
@@ -73,27 +73,22 @@ public class Character : MonoBehaviour
 	private bool m_isReestablish;
 	private int m_pausedSecond;
 	private float m_restTimer;
-	private GameObject[] m_dragObjects = new GameObject[k_maxFingers];
-	private float[] m_dragDepths = new float[k_maxFingers];
+	private GameObject[] m_dragObjects = new GameObject[maxFingers];
+	private float[] m_dragDepths = new float[maxFingers];
 	
 	public CharState charState { get { return m_charState; } }
 	public CharAnimState charAnimStae { get { return m_charAnimState; } }
 	public CharacterAnimation CharacterAnimation { get { return m_characterAnimation; } }
 	public RagdollToAnim ragdollToAnimComponent { get { return m_ragdollToAnim; } }
-	public float percentStrength { get { return strength > 0 ? currStrength / strength * 100.0f : 0.0f; } }
+	public float percentStrength { get { return currStrength / strength * 100.0f; } }
 	public bool IsZeroStrength { get { return currStrength <= 0; } }
-	public Vector3 CharacterPosition { get { return pelvis != null ? pelvis.position : transform.position; } }
+	public Vector3 CharacterPosition { get { return pelvis.position; } }
 	
 	void Awake()
 	{
 		m_characterAnimation = GetComponent<CharacterAnimation>();
 		m_characterAudio = GetComponent<CharacterAudio>();
 		m_ragdollToAnim = GetComponent<RagdollToAnim>();
-		
-		if (ragdollRigidBodies == null || ragdollRigidBodies.Length == 0)
-			ragdollRigidBodies = GetComponentsInChildren<Rigidbody>();
-		if (guiTimer == null)
-			guiTimer = gameObject.AddComponent<GuiTimer>();
 		
 		m_defaultDrags = new float[ragdollRigidBodies.Length];
 		m_defaultAngularDrags = new float[ragdollRigidBodies.Length];
@@ -109,26 +104,25 @@ public class Character : MonoBehaviour
 	
 	void Start()
 	{
-		// Bones bind to the first Character they find in Awake, which may be the one being swapped
-		// out, so they are pointed at this one.
-		foreach (CharacterBone bone in GetComponentsInChildren<CharacterBone>())
-			bone.character = this;
-		
 		Singleton<CharacterChangeController>.Instance.RestoreCharacter(this);
 		GetComponent<CharacterGenerateDecals>().GenerageDecals();
 		
 		SetAnimState(CharAnimState.CAS_IDLE, 0.0f);
 		if (isStartStateRagdoll || IsZeroStrength)
+		{
 			RagdollFreeEnabled(true);
+		}
 		// A delay carried over from the swapped-out character counts once, then the prefab's applies.
 		if (IsZeroStrength)
+		{
 			StartReestablish(delayReestablishStregth);
+		}
 		delayReestablishStregth = m_defaultDelay;
 		
 		// The tutorial starts once, after every scene object's Start and with the character in place.
-		if (!s_isBriefingStarted)
+		if (!isBriefingStarted)
 		{
-			s_isBriefingStarted = true;
+			isBriefingStarted = true;
 			Singleton<BriefingController>.Instance.Init();
 		}
 	}
@@ -136,14 +130,18 @@ public class Character : MonoBehaviour
 	void Update()
 	{
 		if (m_isReestablish && guiTimer.currSecond <= 0)
+		{
 			ReestablishAllStrength();
+		}
 		
 		if (m_charState == CharState.CS_NORMAL)
 		{
 			if (m_charAnimState == CharAnimState.CAS_IDLE)
 			{
 				if (m_characterAnimation.IsReachedTime())
+				{
 					m_characterAnimation.PlayAnim();
+				}
 			}
 			else if (!IsPlayingClip(GetClip(m_charAnimState)))
 			{
@@ -154,7 +152,9 @@ public class Character : MonoBehaviour
 		{
 			m_restTimer = IsRagdollSlow() ? m_restTimer + Time.deltaTime : 0.0f;
 			if (!IsZeroStrength && m_restTimer >= restTime && !IsHeldByJoint())
+			{
 				GetUp();
+			}
 		}
 	}
 	
@@ -165,15 +165,18 @@ public class Character : MonoBehaviour
 		if (isRagdoll)
 		{
 			if (m_charState == CharState.CS_FOOTING)
+			{
 				m_ragdollToAnim.Stop();
+			}
 			m_characterAnimation.Stop();
-			if (animation != null)
-				animation.Stop();
+			animation.Stop();
 		}
 		else
 		{
-			for (int i = 0; i < k_maxFingers; i++)
+			for (int i = 0; i < maxFingers; i++)
+			{
 				RemoveRagdollJoint(i, false);
+			}
 		}
 		
 		m_charState = state;
@@ -181,16 +184,22 @@ public class Character : MonoBehaviour
 		CharacterBoneIK.ClearActiveBones();
 		
 		foreach (Rigidbody body in ragdollRigidBodies)
+		{
 			body.isKinematic = !isRagdoll;
+		}
 	}
 	
 	public void RagdollFreeEnabled(bool isFree)
 	{
 		if (!isFree)
+		{
 			SetState(CharState.CS_NORMAL, 0);
+		}
 		// A ragdoll held by fingers is already free and stays in the drag state.
 		else if (m_charState != CharState.CS_RAGDOLL_DRAG)
+		{
 			SetState(CharState.CS_RAGDOLL_FREE, 0);
+		}
 	}
 	
 	public void SetAnimState(CharAnimState state, float fade)
@@ -212,12 +221,16 @@ public class Character : MonoBehaviour
 		}
 		
 		AnimationClip clip = GetClip(state);
-		if (clip != null && animation != null)
+		if (clip != null)
 		{
 			if (fade > 0)
+			{
 				animation.CrossFade(clip.name, fade);
+			}
 			else
+			{
 				animation.Play(clip.name);
+			}
 		}
 	}
 	
@@ -227,7 +240,9 @@ public class Character : MonoBehaviour
 	{
 		Damage(damage);
 		if (notyfiCharacterAttacked != null)
+		{
 			notyfiCharacterAttacked();
+		}
 	}
 	
 	public void Damage(float damage)
@@ -266,7 +281,9 @@ public class Character : MonoBehaviour
 		
 		// A resting free ragdoll then gets up in Update.
 		if (wasZero)
+		{
 			m_characterAudio.PlayWakeUp();
+		}
 	}
 	
 	// Stops the recovery countdown and keeps the seconds it had left.
@@ -303,7 +320,9 @@ public class Character : MonoBehaviour
 	{
 		hit = new RaycastHit();
 		if (isCheckDrag && (!enabled || m_charState == CharState.CS_FOOTING))
+		{
 			return false;
+		}
 		
 		bool isHit = false;
 		float minDistance = Mathf.Infinity;
@@ -323,8 +342,10 @@ public class Character : MonoBehaviour
 	public bool UpdatePickRagdoll(Vector2 startPos, int finger)
 	{
 		RaycastHit hit;
-		if (finger < 0 || finger >= k_maxFingers || !PickRagdoll(startPos, out hit, true) || hit.collider.rigidbody == null)
+		if (!PickRagdoll(startPos, out hit, true) || hit.collider.rigidbody == null)
+		{
 			return false;
+		}
 		
 		if (m_dragObjects[finger] == null)
 		{
@@ -333,7 +354,9 @@ public class Character : MonoBehaviour
 		}
 		Joint joint = m_dragObjects[finger].GetComponent<Joint>();
 		if (joint == null)
+		{
 			joint = m_dragObjects[finger].AddComponent<CharacterJoint>();
+		}
 		
 		m_dragObjects[finger].transform.position = hit.point;
 		m_dragDepths[finger] = Camera.main.WorldToScreenPoint(hit.point).z;
@@ -345,7 +368,9 @@ public class Character : MonoBehaviour
 	{
 		Joint joint = GetDragJoint(finger);
 		if (joint == null || joint.connectedBody == null || m_charState != CharState.CS_RAGDOLL_DRAG)
+		{
 			return false;
+		}
 		
 		joint.transform.position = Camera.main.ScreenToWorldPoint(new Vector3(pos.x, pos.y, m_dragDepths[finger]));
 		return true;
@@ -356,15 +381,19 @@ public class Character : MonoBehaviour
 	{
 		Joint joint = GetDragJoint(finger);
 		if (joint != null)
+		{
 			joint.connectedBody = null;
+		}
 		
 		if (isChangeState && m_charState == CharState.CS_RAGDOLL_DRAG)
 		{
-			for (int i = 0; i < k_maxFingers; i++)
+			for (int i = 0; i < maxFingers; i++)
 			{
 				joint = GetDragJoint(i);
 				if (joint != null && joint.connectedBody != null)
+				{
 					return;
+				}
 			}
 			SetState(CharState.CS_RAGDOLL_FREE, finger);
 		}
@@ -408,8 +437,7 @@ public class Character : MonoBehaviour
 		stuckWeapons.Clear();
 		foreach (WeaponStuckBehavior weapon in weapons)
 		{
-			if (weapon != null)
-				weapon.StartDestroy(0.0f);
+			weapon.StartDestroy(0.0f);
 		}
 	}
 	
@@ -427,7 +455,9 @@ public class Character : MonoBehaviour
 	public void SetMaterial(Material material)
 	{
 		foreach (Renderer item in model.GetComponentsInChildren<Renderer>())
+		{
 			item.material = material;
+		}
 	}
 	
 	public void Destroy()
@@ -454,7 +484,9 @@ public class Character : MonoBehaviour
 		foreach (Rigidbody body in ragdollRigidBodies)
 		{
 			if (body.velocity.magnitude > restVelocity)
+			{
 				return false;
+			}
 		}
 		return true;
 	}
@@ -468,9 +500,13 @@ public class Character : MonoBehaviour
 			{
 				Transform t = joint.transform;
 				while (t != null && t != transform)
+				{
 					t = t.parent;
+				}
 				if (t == null)
+				{
 					return true;
+				}
 			}
 		}
 		return false;
@@ -478,8 +514,10 @@ public class Character : MonoBehaviour
 	
 	private Joint GetDragJoint(int finger)
 	{
-		if (finger < 0 || finger >= k_maxFingers || m_dragObjects[finger] == null)
+		if (m_dragObjects[finger] == null)
+		{
 			return null;
+		}
 		return m_dragObjects[finger].GetComponent<Joint>();
 	}
 	
@@ -497,20 +535,18 @@ public class Character : MonoBehaviour
 	
 	private bool IsPlayingClip(AnimationClip clip)
 	{
-		return clip != null && animation != null && animation.IsPlaying(clip.name);
+		return clip != null && animation.IsPlaying(clip.name);
 	}
 	
 	private void PlayParticle(GameObject prefab, CharacterBone bone, Vector3 pos, Vector3 normal, float offsetOnDir, bool isAttach)
 	{
-		if (prefab == null)
-			return;
-		
 		GameObject particle = (GameObject)Instantiate(prefab);
 		particle.transform.position = pos + normal * offsetOnDir;
 		particle.transform.forward = normal;
 		if (isAttach)
+		{
 			particle.transform.parent = bone.transform;
-		if (particle.particleSystem != null)
-			particle.particleSystem.Play();
+		}
+		particle.particleSystem.Play();
 	}
 }

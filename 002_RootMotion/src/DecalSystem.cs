@@ -10,22 +10,22 @@ namespace DecalSystem
 	public class DecalSystem : Singleton<DecalSystem>
 	{
 		public bool isEnabled = true;
-		public GameObject decalPrefab;
 		
 		private List<GameObject> m_decals = new List<GameObject>();
 		
 		public bool GenerateDecal(GameObject model, Transform boneTarget, Vector3 viewportPos, SideDecal side)
 		{
-			if (!isEnabled || model == null)
+			if (!isEnabled)
+			{
 				return false;
+			}
 			
 			Transform parent = boneTarget != null ? boneTarget : model.transform;
 			Transform cam = Camera.main.transform;
 			// The decal lies at the depth of its bone, facing the way the camera looks.
 			viewportPos.z = Vector3.Dot(parent.position - cam.position, cam.forward);
 			
-			GameObject decal = decalPrefab != null ? (GameObject)Instantiate(decalPrefab) : new GameObject();
-			decal.name = "Decal_" + side;
+			GameObject decal = new GameObject();
 			decal.transform.position = Camera.main.ViewportToWorldPoint(viewportPos);
 			decal.transform.forward = cam.forward;
 			decal.transform.parent = parent;
@@ -38,7 +38,9 @@ namespace DecalSystem
 			foreach (GameObject decal in m_decals)
 			{
 				if (decal != null)
+				{
 					decal.SetActive(false);
+				}
 			}
 		}
 	}

@@ -6,25 +6,16 @@ using UnityEngine;
 public class Destroyer : MonoBehaviour
 {
 	public bool isDestroyImmediately;
-	// Used when isDestroyImmediately is false.
-	public float delay = 1.0f;
 
 	private bool m_isDestroyed;
 
 	public void Destroy()
 	{
 		if (m_isDestroyed)
+		{
 			return;
+		}
 		m_isDestroyed = true;
-
-		if (isDestroyImmediately)
-			Destroy(gameObject);
-		else
-			Invoke("DestroyDelayed", delay);
-	}
-
-	private void DestroyDelayed()
-	{
 		Destroy(gameObject);
 	}
 }

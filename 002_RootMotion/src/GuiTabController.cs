@@ -20,7 +20,9 @@ public class GuiTabController : MonoBehaviour
 				{
 					GuiTab tab = transform.GetChild(i).GetComponent<GuiTab>();
 					if (tab != null)
+					{
 						m_tabs.Add(tab);
+					}
 				}
 			}
 			return m_tabs;
@@ -30,7 +32,9 @@ public class GuiTabController : MonoBehaviour
 	private void Start()
 	{
 		if (m_currentTab == null && tabs.Count > 0)
+		{
 			SelectTab(tabs[0]);
+		}
 	}
 
 	public void SelectTab(string name)
@@ -50,7 +54,9 @@ public class GuiTabController : MonoBehaviour
 		foreach (GuiTab other in tabs)
 		{
 			if (other != tab)
+			{
 				other.Deactivate();
+			}
 		}
 		m_currentTab = tab;
 		tab.Activate();
@@ -63,9 +69,13 @@ public class GuiTabController : MonoBehaviour
 			// A hidden tab's buttons are not collected yet (GuiTab caches them on first read), so
 			// only its own button is switched.
 			if (tab.root.activeInHierarchy)
+			{
 				tab.SetEnabled(isEnabled);
+			}
 			else
+			{
 				tab.SetEnabledRootButton(isEnabled);
+			}
 		}
 	}
 
@@ -73,14 +83,20 @@ public class GuiTabController : MonoBehaviour
 	public void Activate()
 	{
 		if (m_currentTab == null && tabs.Count > 0)
+		{
 			m_currentTab = tabs[0];
+		}
 		if (m_currentTab != null)
+		{
 			SelectTab(m_currentTab);
+		}
 	}
 
 	public void Deactivate()
 	{
 		foreach (GuiTab tab in tabs)
+		{
 			tab.Deactivate();
+		}
 	}
 }

@@ -15,12 +15,6 @@ public class JointObject : MonoBehaviour
 		set { jointDrag.connectedBody = value; }
 	}
 	
-	void Awake()
-	{
-		if (jointDrag == null)
-			jointDrag = GetComponent<Joint>();
-	}
-	
 	public void DragToWorldPosition(Vector3 position)
 	{
 		// At time 100 a third of the distance is covered in each 1/30 s frame.

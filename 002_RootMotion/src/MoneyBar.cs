@@ -30,7 +30,9 @@ public class MoneyBar : Singleton<MoneyBar>
 	{
 		m_money += amount;
 		if (isEarned)
+		{
 			moneyEarned += amount;
+		}
 		UpdateLabel();
 	}
 
@@ -47,19 +49,19 @@ public class MoneyBar : Singleton<MoneyBar>
 
 	public void ShowShopButton(bool show)
 	{
-		if (shopButton != null)
-			shopButton.SetActive(show);
+		shopButton.SetActive(show);
 	}
 
 	private void UpdateLabel()
 	{
-		if (label != null)
-			label.text = m_money.ToString();
+		label.text = m_money.ToString();
 	}
 
 	private void OnClick()
 	{
 		if (clickEnabled)
+		{
 			Singleton<StoreController>.Instance.ShowStore();
+		}
 	}
 }

@@ -40,7 +40,9 @@ public class ScreenColliders : Singleton<ScreenColliders>
 		Place(bodyBottom, new Vector3(middleX, bottom, 0.0f), new Vector3(width + thickness * 2.0f, thickness, depth), new Vector3(0.0f, -thickness * 0.5f, 0.0f));
 
 		if (OnCollidersCalculated != null)
+		{
 			OnCollidersCalculated();
+		}
 		EventManager.NotifyLoadedScreenColliders();
 	}
 
@@ -61,14 +63,22 @@ public class ScreenColliders : Singleton<ScreenColliders>
 		float minY = bodyBottom.transform.position.y + bottom;
 
 		if (pos.x > maxX)
+		{
 			pos.x = maxX;
+		}
 		else if (pos.x < minX)
+		{
 			pos.x = minX;
+		}
 
 		if (pos.y > maxY)
+		{
 			pos.y = maxY;
+		}
 		else if (pos.y < minY)
+		{
 			pos.y = minY;
+		}
 
 		return pos;
 	}

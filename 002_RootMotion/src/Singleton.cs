@@ -13,7 +13,9 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 		get
 		{
 			if(m_instance == null)
+			{
 				m_instance = FindObjectOfType(typeof(T)) as T;
+			}
 			return m_instance;
 		}
 	}

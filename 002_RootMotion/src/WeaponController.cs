@@ -98,7 +98,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 	void Awake()
 	{
 		m_currWeaponPrefab = null;
-		if(sliderController) sliderController.AddListener(this);
+		sliderController.AddListener(this);
 	}
 	void OnApplicationQuit()
 	{
@@ -114,10 +114,6 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 			}
 		}
 	}
-	public void OnSlideBegin(Vector3 pos) {}
-	public void OnSlide(Vector3 startPos, Vector3 currPos, SliderTouch touch) { if(m_lastWeapon!=null) m_lastWeapon.sliderTouch=touch; }
-	public void OnSlideEnd(Vector3 pos) {}
-	public void OnTap(Vector3 pos) {}
 	/// <summary>
 	/// Projects the screen point onto the head's z plane and reports whether it lies within
 	/// minDistToCharacter of the head.
@@ -488,4 +484,23 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 	}
 
 	#endregion
+
+	public void OnSlideBegin(Vector3 pos)
+	{
+	}
+	/// <summary>
+	/// Hands the slide to the weapon thrown last, which is pulled toward the finger.
+	/// </summary>
+	public void OnSlide(Vector3 startPos, Vector3 currPos, SliderTouch touch)
+	{
+		if(m_lastWeapon!=null) {
+			m_lastWeapon.sliderTouch=touch;
+		}
+	}
+	public void OnSlideEnd(Vector3 pos)
+	{
+	}
+	public void OnTap(Vector3 pos)
+	{
+	}
 }

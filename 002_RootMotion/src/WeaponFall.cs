@@ -51,13 +51,17 @@ public class WeaponFall : MonoBehaviour
 		if (bone != null)
 		{
 			if (OnHitCharacter != null)
+			{
 				OnHitCharacter(this, bone);
+			}
 			Hide();
 		}
 		else if (IsGround(other.gameObject))
 		{
 			if (OnHitGround != null)
+			{
 				OnHitGround(this);
+			}
 			Hide();
 		}
 	}

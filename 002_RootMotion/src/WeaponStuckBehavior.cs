@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using DirType = Weapon.DirType;
 
 
 /// <summary>
@@ -204,13 +205,13 @@ public class WeaponStuckBehavior : WeaponBehavior
 			Vector3 tvForward = direction;
 		    switch(dirType)
 		    {
-		        case Weapon.DirType.DT_FORWARD:
+		        case DirType.DT_FORWARD:
 					tvObj.transform.forward = tvForward; 
 					break;
-				case Weapon.DirType.DT_UP:
+				case DirType.DT_UP:
 					tvObj.transform.up = tvForward;
 					break;
-				case Weapon.DirType.DT_RIGHT:
+				case DirType.DT_RIGHT:
 		            tvObj.transform.right = tvForward;
 		            break;
 		    }
@@ -252,13 +253,13 @@ public class WeaponStuckBehavior : WeaponBehavior
 		Vector3 tvForward = dir;
 	    switch(dirType)
 	    {
-	        case Weapon.DirType.DT_FORWARD:
+	        case DirType.DT_FORWARD:
 				transform.forward = tvForward; 
 				break;
-			case Weapon.DirType.DT_UP:
+			case DirType.DT_UP:
 				transform.up = tvForward;
 				break;
-			case Weapon.DirType.DT_RIGHT:
+			case DirType.DT_RIGHT:
 	            transform.right = tvForward;
 	            break;
 	    }
@@ -273,13 +274,13 @@ public class WeaponStuckBehavior : WeaponBehavior
 	    Vector3 tvV = Vector3.zero;
 	    switch(dirType)
 	    {
-	        case Weapon.DirType.DT_FORWARD:
+	        case DirType.DT_FORWARD:
 				tvV = transform.forward;
 				break;
-			case Weapon.DirType.DT_UP:
+			case DirType.DT_UP:
 				tvV = transform.up;
 				break;
-			case Weapon.DirType.DT_RIGHT:
+			case DirType.DT_RIGHT:
 	            tvV = transform.right;
 	            break;
 	    }

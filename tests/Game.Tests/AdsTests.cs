@@ -137,7 +137,7 @@ public class AdsTests : PartTest
 	}
 
 	[Fact]
-	public void NoAdsStopsTapAndTimeInterstitialsAndTheQuitCheck()
+	public void PaidNoAdsStopsTapAndTimeInterstitialsAndTheQuitCheckForGood()
 	{
 		Start();
 		Player.Wait(2f);
@@ -150,12 +150,16 @@ public class AdsTests : PartTest
 		{
 			P31.IAP.testPurchasesSucceed = false;
 		}
+		Assert.Equal(1100, Money);
 		WatchAds();
 		Tap(20);
 		Player.Wait(61f);
 		Assert.Empty(Ads);
 		Player.Key(KeyCode.Escape);
 		Assert.Equal("PopupWindow PWT_QUIT", Popup());
+		Restart();
+		Assert.False(SaveController.Instance.IsEnableAds);
+		Assert.Equal("ClosedStore Hide", Banners());
 	}
 
 	[Fact]

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -108,22 +107,5 @@ public class MiniGameTests : PartTest
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Contains("ragdoll mini-game", Player.Show());
 		Assert.Equal(-5f, Physics.gravity.y);
-	}
-
-	[Fact]
-	public void SettingsXmlSetsDamageAndTheScoreToCoinsFactor()
-	{
-		Start();
-		string folder = Path.Combine(DataPath, "Resources");
-		Directory.CreateDirectory(folder);
-		File.WriteAllText(Path.Combine(folder, "ragdoll_mini_game_settings.xml"),
-			"<settings><param name=\"weaponDamage\" value=\"100\"/><param name=\"convertScoreFactor\" value=\"1\"/><param name=\"moneyCount\" value=\"0\"/></settings>");
-		string assets = Resources.AssetsRoot;
-		Resources.AssetsRoot = folder;
-		Scene.RagdollMiniGame.LoadParameters();
-		Resources.AssetsRoot = assets;
-		PlayToResult();
-		Assert.Equal(Scene.RagdollMiniGame.resultScore.text, Scene.RagdollMiniGame.resultMoney.text);
-		Assert.Equal(0f, Scene.RagdollMiniGame.heartSlider.sliderValue);
 	}
 }

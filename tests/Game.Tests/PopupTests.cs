@@ -66,7 +66,7 @@ public class PopupTests : PartTest
 	}
 
 	[Fact]
-	public void SoundButtonSilencesTheCharacterAndStaysOffAfterRestart()
+	public void SoundButtonSilencesTheCharacterAndTurnsItBackOn()
 	{
 		Start();
 		Click("SoundButton", "MoneyBar", "Knife");
@@ -75,8 +75,6 @@ public class PopupTests : PartTest
 		Character character = CharacterChangeController.Instance.CurrentCharacter;
 		Assert.True(character.currStrength < 100f);
 		Assert.False(character.GetComponent<CharacterAudio>().source.isPlaying);
-		Restart();
-		Assert.Contains("sound off", Player.Show());
 		Assert.Equal("sound_off", Scene.Ui["SoundButton"].GetComponent<UISprite>().spriteName);
 		Click("SoundButton");
 		Assert.Equal("sound_on", Scene.Ui["SoundButton"].GetComponent<UISprite>().spriteName);

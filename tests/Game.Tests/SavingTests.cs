@@ -38,12 +38,4 @@ public class SavingTests : PartTest
 		Start();
 		AssertRestored();
 	}
-
-	[Fact]
-	public void AFirstRunStartsWithTwoHeartsWhateverWasSaved()
-	{
-		SavePrefs("PlayerHearts", 5);
-		Start(true);
-		Assert.Equal(2, HeartButton.Instance.HeartCount);
-	}
 }

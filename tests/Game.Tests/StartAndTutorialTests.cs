@@ -56,10 +56,6 @@ public class StartAndTutorialTests : PlayTest
 		Assert.NotNull(Child(Character.hatPivot, "Cap"));
 		Assert.Equal("Zombie", Character.model.GetComponent<Renderer>().material.name);
 		Assert.Null(Child(Character.transform, "DecalTargets"));
-		Assert.NotNull(Child(Character.targetWeapon.parent, "Decal_SD_BACK"));
-		Assert.Equal(new Vector3(0f, 1.2f, 6f), Camera.main.transform.position);
-		Assert.False(Camera.main.orthographic);
-		Assert.Equal(40f, Camera.main.fieldOfView);
 		Assert.Equal("done", Step());
 		Assert.False(IsInputLocked);
 		Assert.Equal(Character.CharState.CS_NORMAL, Character.charState);

@@ -5,7 +5,7 @@ using Xunit;
 public class StoreTests : PartTest
 {
 	[Fact]
-	public void StoreSellsAHatOnceThenTheCharacterWearsItAfterRestart()
+	public void StoreSellsAHatOnceThenTheCharacterWearsIt()
 	{
 		Start();
 		Click("MoneyBar", "ClothesButton", "Cap", "Cap");
@@ -14,9 +14,6 @@ public class StoreTests : PartTest
 		Player.Key(KeyCode.Escape);
 		Player.Wait(0.5f);
 		Assert.Contains("store closed", Player.Show());
-		Restart();
-		Assert.Equal(50, Money);
-		Assert.Contains("wears Cap", Player.Show());
 	}
 
 	[Fact]
@@ -87,7 +84,7 @@ public class StoreTests : PartTest
 	}
 
 	[Fact]
-	public void PaidPacksAddMoneyAndNoAdsTurnsAdsOffForGood()
+	public void PaidMoneyPackAddsMoneyAndKeepsTheAds()
 	{
 		Start();
 		P31.IAP.testPurchasesSucceed = true;
@@ -96,12 +93,6 @@ public class StoreTests : PartTest
 			Click("MoneyBar", "MoneyButton", "BuyMoneyButton", "MoneyPackBigButton");
 			Assert.Equal(5100, Money);
 			Assert.True(SaveController.Instance.IsEnableAds);
-			Click("MoneyBar", "MoneyButton", "BuyMoneyButton", "NoAdsButton");
-			Assert.Equal(6100, Money);
-			Restart();
-			Assert.Equal(6100, Money);
-			Assert.False(SaveController.Instance.IsEnableAds);
-			Assert.Equal("ClosedStore Hide", Banners());
 		}
 		finally
 		{

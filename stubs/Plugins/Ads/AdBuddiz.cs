@@ -1,20 +1,14 @@
-// Stand-in for the AdBuddiz plug-in: an ad is cached at init but never shown.
+// Stand-in for the AdBuddiz plug-in: no ad is ever cached or shown.
 using System;
 
 public static class AdBuddizManager
 {
     public static event Action<string> didFailToShowAd;
+#pragma warning disable 0067 // no ad is ever cached or shown
     public static event Action didCacheAd;
-#pragma warning disable 0067 // no ad is ever shown
     public static event Action didShowAd;
     public static event Action didHideAd;
 #pragma warning restore 0067
-
-    internal static void OnCacheAd()
-    {
-        if (didCacheAd != null)
-            didCacheAd();
-    }
 
     internal static void OnFailToShowAd(string error)
     {
@@ -27,7 +21,6 @@ public static class AdBuddizBinding
 {
     public static void init()
     {
-        AdBuddizManager.OnCacheAd();
     }
 
     public static void showAd()

@@ -6,7 +6,6 @@ public static class Chartboost
 {
     public static void CacheMoreApps()
     {
-        ChartboostManager.OnCacheMoreApps();
     }
 
     public static void ShowMoreApps()
@@ -25,15 +24,8 @@ public static class Chartboost
 public class ChartboostManager : MonoBehaviour
 {
     public static event Action onInitCompleteEvent;
-    public static event Action didCacheMoreAppsEvent;
     public static event Action didFailToLoadMoreAppsEvent;
     public static event Action<string> didFailToLoadInterstitialEvent;
-
-    internal static void OnCacheMoreApps()
-    {
-        if (didCacheMoreAppsEvent != null)
-            didCacheMoreAppsEvent();
-    }
 
     internal static void OnFailToLoadMoreApps()
     {
