@@ -42,6 +42,7 @@ public static class SceneBuilder
 	public const int LayerWeapon = 9;
 	public const int LayerWeaponNoChar = 10;
 	public const int LayerLocation = 11;
+	public const int LayerBullet = 12;
 	public const int LayerUi = 16;
 
 	// The UI lives far from the game world; its camera shows one world unit per pixel.
@@ -77,6 +78,7 @@ public static class SceneBuilder
 		Resources.AssetsRoot = Path.Combine(root, "Assets", "Resources");
 		Physics.IgnoreLayerCollision(LayerWeaponNoChar, LayerChar);
 		Physics.IgnoreLayerCollision(LayerUi, LayerChar);
+		Physics.IgnoreLayerCollision(LayerBullet, LayerBullet);
 
 		s = new Scene();
 		m_created = new List<GameObject>();
@@ -431,7 +433,8 @@ public static class SceneBuilder
 		m_weapons.createWeaponPositionZ = 2f;
 		m_weapons.m_maxLimitSniperDirection = new Vector3(0.5f, 0.5f, 0.5f);
 		m_weapons.m_minLimitSniperDirection = new Vector3(-0.5f, -0.5f, -1f);
-		m_weapons.m_sniperRangeIncreaseForceOnY = new Vector2(1f, 2f);
+		// The lift a sniper throw of the heavy weapons needs to come down on the tapped point.
+		m_weapons.m_sniperRangeIncreaseForceOnY = new Vector2(34f, 36f);
 
 		m_characters.startCharacterName = s.CharacterPrefab.name;
 		m_characters.characterPrefabs = new Character[] { s.CharacterPrefab };
@@ -933,10 +936,11 @@ public static class SceneBuilder
 		return gun;
 	}
 
-	// Bullets are moved by hand; their body only lets them report collisions.
+	// Bullets are moved by hand; their body only lets them report collisions. Their layer ignores itself, so
+	// the pellets of one shot, starting together, do not hit each other.
 	private static WeaponBullet Bullet(string name, GameObject hitParticle)
 	{
-		GameObject go = Prefab(Obj(name, null, Vector3.zero, LayerWeapon));
+		GameObject go = Prefab(Obj(name, null, Vector3.zero, LayerBullet));
 		Box(go, new Vector3(0.15f, 0.15f, 0.15f));
 		Body(go, 0.1f, false, false);
 		WeaponBullet bullet = go.AddComponent<WeaponBullet>();

@@ -115,7 +115,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 		}
 	}
 	public void OnSlideBegin(Vector3 pos) {}
-	public void OnSlide(Vector3 startPos, Vector3 currPos, SliderTouch touch) { if(m_lastWeapon!=null) m_lastWeapon.sliderTouch=touch; }
+	public void OnSlide(Vector3 startPos, Vector3 currPos, SliderTouch touch) { if(m_lastWeapon!=null) { touch.beginPos=Camera.main.ScreenToWorldPoint(new Vector3(startPos.x,startPos.y,Camera.main.transform.position.z-targetWeapon.position.z)); touch.beginPos.z=targetWeapon.position.z; m_lastWeapon.sliderTouch=touch; } }
 	public void OnSlideEnd(Vector3 pos) {}
 	public void OnTap(Vector3 pos) {}
 	/// <summary>

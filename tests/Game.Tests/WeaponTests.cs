@@ -107,17 +107,22 @@ public class WeaponTests : PlayTest
 	}
 
 	[Fact]
-	public void Job04_SwipeDuringFlightSteersWeapon()
+	public void Job04_SwipeUpOrDownSteersTheKnifeThatWayAndItStillHits()
 	{
 		StartSaved("currWeapon", "Knife");
-		Player.Tap(720f, 200f);
-		Weapon knife = Thrown("Knife")[0];
-		Vector3 before = knife.rigidbody.velocity;
-		Player.Swipe(300f, 300f, 300f, 600f);
-		Vector3 after = knife.rigidbody.velocity;
-		// Gravity alone changes the speed by under 3 in the swipe's frames; the steering's pull by far more.
-		Assert.True((after - before).magnitude > 5f, before + " -> " + after);
-		Assert.True(knife.rigidbody.useGravity);
+		foreach (float dy in new float[] { 35f, -35f })
+		{
+			int money = MoneyBar.Instance.money;
+			Player.Tap(720f, 200f);
+			Rigidbody knife = Thrown("Knife")[Thrown("Knife").Count - 1].rigidbody;
+			float vy = knife.velocity.y;
+			Player.Swipe(300f, 300f, 300f, 300f + dy);
+			// Gravity alone takes about 2.6 off in the swipe's frames.
+			Assert.True(dy > 0f ? knife.velocity.y > vy : knife.velocity.y < vy - 3.5f, vy + " -> " + knife.velocity.y);
+			Assert.True(knife.useGravity);
+			Player.Wait(1f);
+			Assert.Equal(money + 5, MoneyBar.Instance.money);
+		}
 	}
 
 	[Fact]
@@ -163,6 +168,16 @@ public class WeaponTests : PlayTest
 	}
 
 	[Fact]
+	public void EveryPelletOfAShotgunShotHits()
+	{
+		StartSaved("currWeapon", "Shotgun");
+		Player.Hold(700f, 300f, 0.9f);
+		Player.Wait(1f);
+		// One shot: three pellets and a burst of three, 3 money each.
+		Assert.Equal(118, MoneyBar.Instance.money);
+	}
+
+	[Fact]
 	public void GrenadeExplodesAndThrowsCharacterIntoRagdoll()
 	{
 		StartSaved("currWeapon", "GrenadeLauncher");
@@ -189,6 +204,23 @@ public class WeaponTests : PlayTest
 		Assert.True(Camera.main.transform.position.z < camera.z - 1f);
 		Assert.True(WaitFor(() => !CameraController.Instance.IsFollowWeapon, 5f));
 		Assert.Equal(camera, Camera.main.transform.position);
+	}
+
+	[Fact]
+	public void SniperKnifeHitsTheTappedChestAndHead()
+	{
+		StartSaved("currWeapon", "Knife");
+		Vector3 camera = Camera.main.transform.position;
+		Player.Click("WeaponModeButton");
+		foreach (string bone in new string[] { "Spine", "Head" })
+		{
+			int money = MoneyBar.Instance.money;
+			Vector3 p = ScreenOf(Child(Character.transform, bone));
+			Player.Tap(p.x, p.y);
+			Assert.True(WaitFor(() => MoneyBar.Instance.money == money + 5, 1.5f), bone);
+			Assert.True(WaitFor(() => !CameraController.Instance.IsFollowWeapon, 5f));
+			Assert.Equal(camera, Camera.main.transform.position);
+		}
 	}
 
 	[Fact]
