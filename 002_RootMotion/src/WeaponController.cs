@@ -494,6 +494,9 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 	public void OnSlide(Vector3 startPos, Vector3 currPos, SliderTouch touch)
 	{
 		if(m_lastWeapon!=null) {
+			// The pull starts from the slide's start on the target plane, projected as Weapon.Update projects the finger.
+			touch.beginPos=Camera.main.ScreenToWorldPoint(new Vector3(startPos.x,startPos.y,Camera.main.transform.position.z-targetWeapon.position.z));
+			touch.beginPos.z=targetWeapon.position.z;
 			m_lastWeapon.sliderTouch=touch;
 		}
 	}
