@@ -94,6 +94,29 @@ public class Player
 		Release();
 	}
 
+	// Two fingers 300 pixels apart low on the screen moved together by dx, dy pixels; the drag's lower end is at y 40.
+	public void Drag2(float dx, float dy)
+	{
+		Vector2 start = new Vector2(Screen.width * 0.5f, 40f + Math.Max(0f, -dy));
+		Vector2 step = new Vector2(dx, dy) * (1f / MoveFrames);
+		Vector2 apart = new Vector2(150f, 0f);
+		for (int i = 0; i <= MoveFrames + 1; i++)
+		{
+			Vector2 centre = start + step * Math.Min(i, MoveFrames);
+			Vector2 delta = i == 0 || i > MoveFrames ? Vector2.zero : step;
+			TouchPhase phase = i == 0 ? TouchPhase.Began : i <= MoveFrames ? TouchPhase.Moved : TouchPhase.Ended;
+			Frame(Finger(0, centre - apart, delta, phase), Finger(1, centre + apart, delta, phase));
+		}
+		Release();
+	}
+
+	// The app goes to the background and comes back.
+	public void Pause()
+	{
+		Engine.Pause(true);
+		Engine.Pause(false);
+	}
+
 	// A tap on the named UI object; false when there is no such object or it is not on the screen.
 	public bool Click(string name)
 	{
@@ -150,11 +173,12 @@ public class Player
 			for (int i = 0; i < character.hatPivot.childCount; i++)
 				worn.Add(character.hatPivot.GetChild(i).name);
 			worn.Add("skin " + character.model.GetComponent<Renderer>().material.name);
-			text.AppendFormat(CultureInfo.InvariantCulture, "character {0} {1} playing {2}  strength {3:0.#}/{4:0.#} ({5:0}%){6}  stuck weapons {7}  wears {8}\n",
+			Vector3 head = Camera.main.WorldToScreenPoint(character.headBody.transform.position);
+			text.AppendFormat(CultureInfo.InvariantCulture, "character {0} {1} head at {9:0} {10:0} playing {2}  strength {3:0.#}/{4:0.#} ({5:0}%){6}  stuck weapons {7}  wears {8}\n",
 				character.charState, character.charAnimStae, playing.Count > 0 ? string.Join(",", playing) : "nothing",
 				character.currStrength, character.strength, character.percentStrength,
 				character.IsZeroStrength ? " knocked out, back in " + character.guiTimer.currSecond + " s" : string.Empty,
-				character.stuckWeapons.Count, string.Join(", ", worn));
+				character.stuckWeapons.Count, string.Join(", ", worn), head.x, head.y);
 		}
 		text.AppendFormat("weapon {0}  mode {1}  camera z {2:0.00} tilt {3:0.#}\n",
 			weapon != null ? weapon.name + " (" + weapon.type + ")" : "none", WeaponController.Instance.m_isSniperMode ? "sniper" : "normal",
@@ -183,6 +207,14 @@ public class Player
 		UITexture icon = m_scene.Ui["HotLinkButton"].GetComponent<AdServerUIHotLinkButton>().ApplicationIconContainer;
 		text.AppendLine("banners " + string.Join(" ", anchors) + "  hot link icon " + (icon.material.mainTexture != null ? "loaded" : "none")
 			+ (Velvovex.AdServer.isInterstitialOpened ? "  interstitial open" : string.Empty));
+		List<string> effects = new List<string>();
+		foreach (ParticleSystem effect in (ParticleSystem[])UnityEngine.Object.FindObjectsOfType(typeof(ParticleSystem)))
+		{
+			if (effect.IsAlive(true))
+				effects.Add(effect.name);
+		}
+		text.AppendLine("effects " + (effects.Count > 0 ? string.Join(" ", effects) : "none"));
+		text.AppendLine("gui " + string.Join(" ", GUI.TextAreas));
 		text.Append("labels");
 		foreach (UILabel label in VisibleLabels())
 		{

@@ -7,7 +7,7 @@ using UnityEngine;
 public static class Program
 {
 	private const string Usage =
-		"commands: tap X Y | swipe X1 Y1 X2 Y2 | hold X Y SECONDS | pinch DELTA | click NAME | key NAME | wait SECONDS | show | quit";
+		"commands: tap X Y | swipe X1 Y1 X2 Y2 | hold X Y SECONDS | pinch DELTA | drag2 DX DY | click NAME | key NAME | wait SECONDS | pause | show | quit";
 
 	public static int Main(string[] args)
 	{
@@ -67,6 +67,10 @@ public static class Program
 			player.Hold(n[0], n[1], n[2]);
 		else if (command == "pinch" && n.Length == 1 && isNumbers)
 			player.Pinch(n[0]);
+		else if (command == "drag2" && n.Length == 2 && isNumbers)
+			player.Drag2(n[0], n[1]);
+		else if (command == "pause" && n.Length == 0)
+			player.Pause();
 		else if (command == "wait" && n.Length == 1 && isNumbers)
 			player.Wait(n[0]);
 		else if (command == "click" && word.Length == 2)

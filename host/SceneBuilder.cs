@@ -263,11 +263,12 @@ public static class SceneBuilder
 	private static void BuildCameras()
 	{
 		// The camera rig: CameraController moves it (x follow, zoom along z) and tilts it; the turn
-		// object under it yaws; the camera looks along -z at the character.
+		// object under it yaws about the character's plane, where it lies; the camera looks along -z
+		// at the character from its own local z, its distance to that plane.
 		Vector3 cameraPosition = new Vector3(0f, 1.2f, 6f);
 		GameObject rig = Obj("CameraRig", null, cameraPosition);
-		GameObject turn = Obj("CameraTurn", rig.transform);
-		GameObject cameraObject = Obj("MainCamera", turn.transform);
+		GameObject turn = Obj("CameraTurn", rig.transform, new Vector3(0f, 0f, -cameraPosition.z));
+		GameObject cameraObject = Obj("MainCamera", turn.transform, new Vector3(0f, 0f, cameraPosition.z));
 		cameraObject.tag = "MainCamera";
 		cameraObject.transform.eulerAngles = new Vector3(0f, 180f, 0f);
 		s.MainCamera = cameraObject.AddComponent<Camera>();
@@ -334,6 +335,13 @@ public static class SceneBuilder
 		BuildWeapons();
 		BuildClothes();
 		BuildCharacter();
+
+		// The debug helpers: a position panel, and a model whose clip the keys step through.
+		Obj("ShowPosition").AddComponent<ShowPosition>();
+		GameObject model = Obj("AnimTest");
+		AnimationClip walk = new AnimationClip("walk", 2f, true);
+		model.AddComponent<Animation>().AddClip(walk, walk.name);
+		model.AddComponent<AnimTest>().clip = walk;
 	}
 
 	// ---- the controllers (created before the UI so they wake first; wired once the UI exists) ----
@@ -506,6 +514,8 @@ public static class SceneBuilder
 		HeartButton heartButton = heart.AddComponent<HeartButton>();
 		heartButton.lable = Label("HeartsLabel", heart.transform, 0f, 0f);
 		heartButton.background = Sprite(Ui("HeartSprite", heart.transform, 0f, 0f), "heart");
+		// The knock-out countdown, above the character.
+		s.CharacterPrefab.guiTimer.label = Label("TimerLabel", null, 0f, 130f);
 
 		GameObject sound = Button("SoundButton", null, 420f, 280f);
 		GuiSoundButton soundButton = sound.AddComponent<GuiSoundButton>();

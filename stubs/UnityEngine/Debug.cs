@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Debug (console log), GUI (buttons the host clicks) and Rect.
+// Stand-in for the Unity engine: Debug (console log), GUI (buttons a tap presses, text areas the host shows) and Rect.
 using System;
 using System.Collections.Generic;
 
@@ -6,8 +6,21 @@ namespace UnityEngine
 {
 	public struct Rect
 	{
+		private float m_x, m_y, m_width, m_height;
+
 		public Rect(float x, float y, float width, float height)
 		{
+			m_x = x;
+			m_y = y;
+			m_width = width;
+			m_height = height;
+		}
+
+		// A GUI rectangle counts from the top left; a screen point from the bottom left.
+		internal bool ContainsScreenPoint(Vector2 p)
+		{
+			float y = Screen.height - p.y;
+			return p.x >= m_x && p.x <= m_x + m_width && y >= m_y && y <= m_y + m_height;
 		}
 	}
 
@@ -41,33 +54,36 @@ namespace UnityEngine
 
 	public static class GUI
 	{
-		internal static HashSet<string> s_pending = new HashSet<string>();
-		internal static HashSet<string> s_clicked = new HashSet<string>();
+		private static List<string> s_textAreas = new List<string>();
 
-		public static void Click(string label)
+		// What TextArea drew in the last frame, in order.
+		public static string[] TextAreas
 		{
-			s_pending.Add(label);
+			get { return s_textAreas.ToArray(); }
 		}
 
+		// True in the frame a touch ends inside the button.
 		public static bool Button(Rect position, string text)
 		{
-			return Engine.s_inGUI && s_clicked.Contains(text);
+			if (!Engine.s_inGUI)
+				return false;
+			foreach (Touch touch in Input.touches)
+			{
+				if (touch.phase == TouchPhase.Ended && position.ContainsScreenPoint(touch.position))
+					return true;
+			}
+			return false;
 		}
 
 		public static string TextArea(Rect position, string text)
 		{
+			s_textAreas.Add(text);
 			return text;
 		}
 
 		internal static void BeginFrame()
 		{
-			s_clicked.UnionWith(s_pending);
-			s_pending.Clear();
-		}
-
-		internal static void EndFrame()
-		{
-			s_clicked.Clear();
+			s_textAreas.Clear();
 		}
 	}
 }

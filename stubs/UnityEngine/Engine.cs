@@ -52,8 +52,7 @@ namespace UnityEngine
 			s_loading = false;
 			Time.Reset();
 			Input.Reset();
-			GUI.s_pending.Clear();
-			GUI.s_clicked.Clear();
+			GUI.BeginFrame();
 			Physics.ResetState();
 			Resources.s_prefabs.Clear();
 			Screen.width = 960;
@@ -194,7 +193,6 @@ namespace UnityEngine
 			}
 			ProcessDestroys();
 			Input.EndFrame();
-			GUI.EndFrame();
 		}
 
 		public static void Quit()

@@ -36,7 +36,6 @@ namespace UnityEngine
 	{
 		private static Touch[] s_touches = new Touch[0];
 		private static Vector3 s_mousePosition;
-		private static HashSet<KeyCode> s_held = new HashSet<KeyCode>();
 		private static HashSet<KeyCode> s_pressed = new HashSet<KeyCode>();
 		private static HashSet<KeyCode> s_down = new HashSet<KeyCode>();
 
@@ -57,7 +56,7 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key)
 		{
-			return s_held.Contains(key) || s_down.Contains(key);
+			return s_down.Contains(key);
 		}
 
 		public static bool GetKeyDown(KeyCode key)
@@ -80,14 +79,6 @@ namespace UnityEngine
 			s_pressed.Add(key);
 		}
 
-		public static void SetKey(KeyCode key, bool held)
-		{
-			if (held)
-				s_held.Add(key);
-			else
-				s_held.Remove(key);
-		}
-
 		internal static void BeginFrame()
 		{
 			s_down.UnionWith(s_pressed);
@@ -103,7 +94,6 @@ namespace UnityEngine
 		{
 			s_touches = new Touch[0];
 			s_mousePosition = Vector3.zero;
-			s_held.Clear();
 			s_pressed.Clear();
 			s_down.Clear();
 		}

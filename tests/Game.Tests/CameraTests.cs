@@ -54,6 +54,16 @@ public class CameraTests : PlayTest
 	}
 
 	[Fact]
+	public void TwoFingerDragTiltsTheCameraUpToItsLimit()
+	{
+		StartSaved();
+		Player.Drag2(0f, 60f);
+		Assert.Equal(1.8f, Rig.eulerAngles.x, 2);
+		Player.Drag2(0f, 600f);
+		Assert.Equal(15f, Rig.eulerAngles.x, 2);
+	}
+
+	[Fact]
 	public void CameraFollowsHeadAlongXWithinItsBand()
 	{
 		StartSaved();

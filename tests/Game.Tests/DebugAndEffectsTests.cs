@@ -8,39 +8,25 @@ public class DebugAndEffectsTests : PartTest
 	public void ShowPositionButtonsNudgeTheObjectByAFortiethOfAUnit()
 	{
 		Start();
-		GameObject marker = new GameObject("Marker");
-		marker.transform.localPosition = new Vector3(1f, 2f, 3f);
-		marker.AddComponent<ShowPosition>();
-		foreach (string button in new string[] { ">> x", ">> x", "<< x", "<< y", ">> z" })
-		{
-			GUI.Click(button);
-			Engine.Frame();
-		}
-		Vector3 p = marker.transform.localPosition;
-		Assert.Equal(1.025, p.x, 4);
-		Assert.Equal(1.975, p.y, 4);
-		Assert.Equal(3.025, p.z, 4);
+		// The buttons >> x, << y and >> z.
+		Player.Tap(80f, 525f);
+		Player.Tap(25f, 490f);
+		Player.Tap(80f, 455f);
+		// The panel draws its text before its buttons: the next frame shows the last change.
+		Player.Wait(0.1f);
+		Assert.Contains("gui 0.025 -0.025 0.025", Player.Show());
 	}
 
 	[Fact]
 	public void AnimTestStepsItsClipWithSpaceAndTheArrows()
 	{
 		Start();
-		GameObject model = new GameObject("Model");
-		AnimationClip walk = new AnimationClip("walk", 2f, true);
-		model.AddComponent<Animation>().AddClip(walk, "walk");
-		model.AddComponent<AnimTest>().clip = walk;
-		Engine.Frame();
 		Assert.True(Logged("walk : 2 : 1"));
 		int from = Log.Count;
 		Player.Key(KeyCode.Space);
-		Input.SetKey(KeyCode.LeftArrow, true);
-		Engine.RunFrames(2);
-		Input.SetKey(KeyCode.LeftArrow, false);
-		Input.SetKey(KeyCode.RightArrow, true);
-		Engine.Frame();
-		Input.SetKey(KeyCode.RightArrow, false);
-		Engine.Frame();
+		Player.Key(KeyCode.LeftArrow);
+		Player.Key(KeyCode.LeftArrow);
+		Player.Key(KeyCode.RightArrow);
 		Assert.Equal(new string[] { "1", "2", "3", "2" }, Log.GetRange(from, Log.Count - from));
 	}
 

@@ -50,6 +50,21 @@ public class MiniGameTests : PartTest
 	}
 
 	[Fact]
+	public void TheHeadFollowsTheFinger()
+	{
+		Start();
+		UnityEngine.Random.InitState(7);
+		Click("MiniGamesButton", "RagdollGameButton", "PlayButton");
+		Player.Wait(4f);
+		foreach (Vector2 finger in new Vector2[] { new Vector2(100f, 100f), new Vector2(860f, 500f) })
+		{
+			Player.Hold(finger.x, finger.y, 1.5f);
+			Vector2 head = Camera.main.WorldToScreenPoint(CharacterChangeController.Instance.CurrentCharacter.headBody.transform.position);
+			Assert.True(Vector2.Distance(head, finger) < 60f, head.x + " " + head.y);
+		}
+	}
+
+	[Fact]
 	public void AfterTheFirstCoinMoneyFallsEveryFifthOfASecond()
 	{
 		Start();

@@ -34,7 +34,7 @@ public class SavingTests : PartTest
 	public void APausedGameThatIsKilledComesBackToo()
 	{
 		Play();
-		Engine.Pause(true);
+		Player.Pause();
 		Start();
 		AssertRestored();
 	}

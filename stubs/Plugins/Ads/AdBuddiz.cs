@@ -32,6 +32,7 @@ public static class AdBuddizBinding
 
     public static void showAd()
     {
+        UnityEngine.Debug.Log("AdBuddiz: showAd");
         AdBuddizManager.OnFailToShowAd("no ad");
     }
 }

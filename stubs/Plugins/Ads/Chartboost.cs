@@ -11,11 +11,13 @@ public static class Chartboost
 
     public static void ShowMoreApps()
     {
+        Debug.Log("Chartboost: showMoreApps");
         ChartboostManager.OnFailToLoadMoreApps();
     }
 
     public static void ShowInterstitial(string location)
     {
+        Debug.Log("Chartboost: showInterstitial " + location);
         ChartboostManager.OnFailToLoadInterstitial(location);
     }
 }
