@@ -76,9 +76,15 @@ namespace UnityEngine
 	{
 		public bool isTrigger;
 
-		public virtual Bounds bounds
+		public Bounds bounds
 		{
-			get { return new Bounds(transform.position, Vector3.zero); }
+			get { return Within(Quaternion.identity); }
+		}
+
+		// The outline as seen in a frame turned by the given rotation (the world outline for the identity).
+		internal virtual Bounds Within(Quaternion frame)
+		{
+			return new Bounds(Quaternion.Inverse(frame) * transform.position, Vector3.zero);
 		}
 
 		public Rigidbody attachedRigidbody
@@ -103,26 +109,24 @@ namespace UnityEngine
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
 
-		public override Bounds bounds
+		internal override Bounds Within(Quaternion frame)
 		{
-			get
+			Vector3 scale = Vector3.one;
+			for (Transform t = transform; t != null; t = t.parent)
 			{
-				Vector3 scale = Vector3.one;
-				for (Transform t = transform; t != null; t = t.parent)
-				{
-					scale = Vector3.Scale(scale, t.localScale);
-				}
-				Quaternion r = transform.rotation;
-				Vector3 e = Vector3.Scale(size, scale) * 0.5f;
-				Vector3 ax = r * new Vector3(e.x, 0f, 0f);
-				Vector3 ay = r * new Vector3(0f, e.y, 0f);
-				Vector3 az = r * new Vector3(0f, 0f, e.z);
-				Vector3 extents = new Vector3(
-					Mathf.Abs(ax.x) + Mathf.Abs(ay.x) + Mathf.Abs(az.x),
-					Mathf.Abs(ax.y) + Mathf.Abs(ay.y) + Mathf.Abs(az.y),
-					Mathf.Abs(ax.z) + Mathf.Abs(ay.z) + Mathf.Abs(az.z));
-				return new Bounds(transform.position + r * Vector3.Scale(center, scale), extents * 2f);
+				scale = Vector3.Scale(scale, t.localScale);
 			}
+			Quaternion back = Quaternion.Inverse(frame);
+			Quaternion r = back * transform.rotation;
+			Vector3 e = Vector3.Scale(size, scale) * 0.5f;
+			Vector3 ax = r * new Vector3(e.x, 0f, 0f);
+			Vector3 ay = r * new Vector3(0f, e.y, 0f);
+			Vector3 az = r * new Vector3(0f, 0f, e.z);
+			Vector3 extents = new Vector3(
+				Mathf.Abs(ax.x) + Mathf.Abs(ay.x) + Mathf.Abs(az.x),
+				Mathf.Abs(ax.y) + Mathf.Abs(ay.y) + Mathf.Abs(az.y),
+				Mathf.Abs(ax.z) + Mathf.Abs(ay.z) + Mathf.Abs(az.z));
+			return new Bounds(back * transform.position + r * Vector3.Scale(center, scale), extents * 2f);
 		}
 	}
 
@@ -466,7 +470,10 @@ namespace UnityEngine
 					Rigidbody own = joint.GetComponent<Rigidbody>();
 					Rigidbody other = joint.connectedBody != null ? joint.connectedBody : null;
 					JointState state = Anchor(joint);
-					Vector3 error = other != null ? other.transform.position - joint.transform.position - state.offset : state.offset - joint.transform.position;
+					// A connected body turns freely about the joint's anchor (the joint's own position), so it keeps
+					// only its distance from it and hangs below it; without one, the joint holds its own body in place.
+					Vector3 apart = other != null ? other.transform.position - joint.transform.position : Vector3.zero;
+					Vector3 error = other != null ? apart - apart.normalized * state.offset.magnitude : state.offset - joint.transform.position;
 					float invOwn = InverseMass(own);
 					float invOther = InverseMass(other);
 					float inv = invOwn + invOther;
@@ -508,21 +515,15 @@ namespace UnityEngine
 			}
 			int n = colliders.Count;
 			Bounds[] boxes = new Bounds[n];
-			Bounds[] swept = new Bounds[n];
+			// How far each box moved in this step.
+			Vector3[] moves = new Vector3[n];
 			Rigidbody[] bodies = new Rigidbody[n];
 			for (int i = 0; i < n; i++)
 			{
 				boxes[i] = colliders[i].bounds;
 				Rigidbody body = colliders[i].attachedRigidbody;
 				bodies[i] = body != null && IsLive(body) ? body : null;
-				swept[i] = boxes[i];
-				if (IsMoving(body))
-				{
-					Vector3 back = body.velocity * dt;
-					Vector3 lo = Vector3.Min(boxes[i].min, boxes[i].min - back);
-					Vector3 hi = Vector3.Max(boxes[i].max, boxes[i].max - back);
-					swept[i] = new Bounds((lo + hi) * 0.5f, hi - lo);
-				}
+				moves[i] = IsMoving(body) ? body.velocity * dt : Vector3.zero;
 			}
 			HashSet<Pair> pairs = new HashSet<Pair>();
 			List<Contact> contacts = new List<Contact>();
@@ -537,8 +538,16 @@ namespace UnityEngine
 					Collider a = colliders[i];
 					Collider b = colliders[j];
 					bool trigger = a.isTrigger || b.isTrigger;
-					bool touching = boxes[i].Intersects(boxes[j]);
-					if ((!trigger && !IsMoving(bodies[i]) && !IsMoving(bodies[j])) || (!touching && !swept[i].Intersects(swept[j])) ||
+					// A turned static box meets the other in its own frame, as the turned box it is.
+					Collider still = bodies[i] == null ? a : bodies[j] == null ? b : null;
+					Quaternion frame = still != null ? still.transform.rotation : Quaternion.identity;
+					bool turned = Mathf.Abs(frame.w) < 1f;
+					Bounds bi = turned ? a.Within(frame) : boxes[i];
+					Bounds bj = turned ? b.Within(frame) : boxes[j];
+					Vector3 mi = Quaternion.Inverse(frame) * moves[i];
+					Vector3 mj = Quaternion.Inverse(frame) * moves[j];
+					bool touching = bi.Intersects(bj);
+					if ((!trigger && !IsMoving(bodies[i]) && !IsMoving(bodies[j])) || (!touching && !Swept(bi, mi).Intersects(Swept(bj, mj))) ||
 						GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer))
 					{
 						continue;
@@ -555,32 +564,40 @@ namespace UnityEngine
 						}
 						continue;
 					}
-					Bounds bi = touching ? boxes[i] : swept[i];
-					Bounds bj = touching ? boxes[j] : swept[j];
+					// They meet on the axis where they overlapped least before this step, on the side each came from.
+					Vector3 before = Vector3.Min(bi.max - mi, bj.max - mj) - Vector3.Max(bi.min - mi, bj.min - mj);
+					int axis = before.x <= before.y && before.x <= before.z ? 0 : before.y <= before.z ? 1 : 2;
+					Vector3 normal = Vector3.zero;
+					normal[axis] = bi.center[axis] - mi[axis] >= bj.center[axis] - mj[axis] ? 1f : -1f;
+					float depth = normal[axis] > 0f ? bj.max[axis] - bi.min[axis] : bi.max[axis] - bj.min[axis];
+					if (!touching)
+					{
+						bi = Swept(bi, mi);
+						bj = Swept(bj, mj);
+					}
 					Vector3 lo = Vector3.Max(bi.min, bj.min);
 					Vector3 hi = Vector3.Min(bi.max, bj.max);
-					Vector3 depth = hi - lo;
-					int axis = depth.x <= depth.y && depth.x <= depth.z ? 0 : depth.y <= depth.z ? 1 : 2;
-					Vector3 normal = Vector3.zero;
-					normal[axis] = bi.center[axis] >= bj.center[axis] ? 1f : -1f;
+					normal = frame * normal;
 					if (entered)
 					{
 						Vector3 va = IsMoving(bodies[i]) ? bodies[i].velocity : Vector3.zero;
 						Vector3 vb = IsMoving(bodies[j]) ? bodies[j].velocity : Vector3.zero;
 						float mass = !IsMoving(bodies[j]) || (IsMoving(bodies[i]) && va.sqrMagnitude >= vb.sqrMagnitude) ? bodies[i].mass : bodies[j].mass;
-						Vector3 point = (lo + hi) * 0.5f;
+						Vector3 point = frame * ((lo + hi) * 0.5f);
 						contacts.Add(new Contact { self = a, message = "OnCollisionEnter", argument = MakeCollision(b, point, normal, va - vb, mass) });
 						contacts.Add(new Contact { self = b, message = "OnCollisionEnter", argument = MakeCollision(a, point, -normal, vb - va, mass) });
 					}
 					if (touching && bodies[j] == null && IsMoving(bodies[i]))
 					{
-						PushOut(bodies[i], normal, depth[axis]);
-						boxes[i] = swept[i] = a.bounds;
+						PushOut(bodies[i], normal, depth);
+						moves[i] += a.bounds.center - boxes[i].center;
+						boxes[i] = a.bounds;
 					}
 					else if (touching && bodies[i] == null && IsMoving(bodies[j]))
 					{
-						PushOut(bodies[j], -normal, depth[axis]);
-						boxes[j] = swept[j] = b.bounds;
+						PushOut(bodies[j], -normal, depth);
+						moves[j] += b.bounds.center - boxes[j].center;
+						boxes[j] = b.bounds;
 					}
 				}
 			}
@@ -598,6 +615,14 @@ namespace UnityEngine
 					body.gameObject.SendMessage(contact.message, contact.argument, SendMessageOptions.DontRequireReceiver);
 				}
 			}
+		}
+
+		// The box together with where it was before it moved.
+		private static Bounds Swept(Bounds box, Vector3 move)
+		{
+			Vector3 lo = Vector3.Min(box.min, box.min - move);
+			Vector3 hi = Vector3.Max(box.max, box.max - move);
+			return new Bounds((lo + hi) * 0.5f, hi - lo);
 		}
 
 		private static Collision MakeCollision(Collider other, Vector3 point, Vector3 normal, Vector3 relative, float mass)

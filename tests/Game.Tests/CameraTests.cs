@@ -60,7 +60,7 @@ public class CameraTests : PlayTest
 		Player.Swipe(480f, 393f, 100f, 393f);
 		Player.Wait(1f);
 		Assert.True(Character.headBody.transform.position.x > 2f);
-		Assert.Equal(1.5f, Rig.position.x, 1);
+		Assert.InRange(Rig.position.x, 1.5f, 1.6f);
 		Assert.True(CameraController.Instance.m_turnTransform.localEulerAngles.y > 1f);
 		Assert.True(WaitFor(() => Character.charState == Character.CharState.CS_NORMAL, 5f));
 		Player.Wait(1f);

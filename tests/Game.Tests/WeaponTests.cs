@@ -47,6 +47,19 @@ public class WeaponTests : PlayTest
 	}
 
 	[Fact]
+	public void ThrowsFromNearTheSideEdgesPassTheTurnedSideWalls()
+	{
+		StartSaved("currWeapon", "Knife");
+		Player.Tap(60f, 320f);
+		Player.Wait(1.5f);
+		Player.Tap(900f, 200f);
+		Player.Wait(1.5f);
+		Player.Tap(60f, 550f);
+		Player.Wait(1.5f);
+		Assert.Equal(115, MoneyBar.Instance.money);
+	}
+
+	[Fact]
 	public void HammerKnocksCharacterIntoFreeRagdoll()
 	{
 		StartSaved("currWeapon", "Hammer");
@@ -55,6 +68,19 @@ public class WeaponTests : PlayTest
 		Assert.Equal(Character.CharState.CS_RAGDOLL_FREE, Character.charState);
 		Assert.True(Character.currStrength <= 80f);
 		Assert.True(MoneyBar.Instance.money >= 108);
+	}
+
+	[Fact]
+	public void HammerBlowsInARowLeaveNoBoneBelowTheGround()
+	{
+		StartSaved("currWeapon", "Hammer");
+		for (int i = 0; i < 16; i++)
+		{
+			Player.Tap(720f, 200f);
+			Player.Wait(0.6f);
+		}
+		Assert.All(Character.ragdollRigidBodies, b => Assert.True(b.transform.position.y > 0f, b.name + b.transform.position));
+		Assert.True(WaitFor(() => Character.charState == Character.CharState.CS_NORMAL, 15f));
 	}
 
 	[Fact]
@@ -240,5 +266,18 @@ public class WeaponTests : PlayTest
 		Player.Wait(1.2f);
 		Assert.True(rope == null);
 		Assert.True(WaitFor(() => Character.charState == Character.CharState.CS_NORMAL, 8f));
+	}
+
+	[Fact]
+	public void RopeTiedBoneHangsBelowThePinnedEnd()
+	{
+		StartSaved("currWeapon", "Rope");
+		Player.Tap(480f, 393f);
+		Player.Tap(480f, 450f);
+		Player.Wait(2f);
+		Vector3 pin = Assert.Single(Thrown("Rope")).m_secondtJoint.transform.position;
+		Vector3 head = Character.headBody.transform.position;
+		Assert.True(head.y < pin.y - 0.3f, pin + " " + head);
+		Assert.Equal(pin.x, head.x, 1);
 	}
 }
