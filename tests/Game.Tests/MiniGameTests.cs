@@ -55,7 +55,8 @@ public class MiniGameTests : PartTest
 		UnityEngine.Random.InitState(7);
 		Click("MiniGamesButton", "RagdollGameButton", "PlayButton");
 		Player.Wait(4f);
-		foreach (Vector2 finger in new Vector2[] { new Vector2(100f, 100f), new Vector2(860f, 500f) })
+		// Points above the ground and inside the side walls, which stop the head.
+		foreach (Vector2 finger in new Vector2[] { new Vector2(300f, 250f), new Vector2(660f, 500f) })
 		{
 			Player.Hold(finger.x, finger.y, 1.5f);
 			Vector2 head = Camera.main.WorldToScreenPoint(CharacterChangeController.Instance.CurrentCharacter.headBody.transform.position);
