@@ -182,7 +182,7 @@ public class WeaponTests : PlayTest
 	}
 
 	[Fact]
-	public void ShotgunFiresSpreadPelletsAndABurst()
+	public void ShotgunFiresSpreadPelletsAndABurstThatAllHit()
 	{
 		StartSaved("currWeapon", "Shotgun");
 		List<Vector3> directions = new List<Vector3>();
@@ -191,13 +191,6 @@ public class WeaponTests : PlayTest
 		Assert.Equal(6, directions.Count);
 		Assert.NotEqual(directions[0], directions[1]);
 		Assert.NotEqual(directions[1], directions[2]);
-	}
-
-	[Fact]
-	public void EveryPelletOfAShotgunShotHits()
-	{
-		StartSaved("currWeapon", "Shotgun");
-		Player.Hold(700f, 300f, 0.9f);
 		Player.Wait(1f);
 		// One shot: three pellets and a burst of three, 3 money each.
 		Assert.Equal(118, MoneyBar.Instance.money);
