@@ -71,8 +71,6 @@ public static class SceneBuilder
 	public static Scene Load(string dataPath)
 	{
 		string root = RepoRoot();
-		// The ad plug-in reads its packed files by paths relative to the project folder.
-		Directory.SetCurrentDirectory(root);
 		Directory.CreateDirectory(dataPath);
 		Engine.Reset(dataPath);
 		Resources.AssetsRoot = Path.Combine(root, "Assets", "Resources");
@@ -215,7 +213,7 @@ public static class SceneBuilder
 		// Created first, so they are awake before the controllers that use them in their Awake.
 		GameObject plugins = Obj("PluginsManager");
 		Velvovex.PluginsManager pluginsManager = plugins.AddComponent<Velvovex.PluginsManager>();
-		pluginsManager.adServerAddress = "file://" + Path.Combine(Directory.GetCurrentDirectory(), "stubs", "AdServer");
+		pluginsManager.adServerAddress = "file://" + Path.Combine(RepoRoot(), "stubs", "AdServer");
 		pluginsManager.adServerApplicationCode = 1;
 		Obj("ChartboostManager").AddComponent<ChartboostManager>();
 		Obj("AudioSystem").AddComponent<AudioSystem>();
@@ -280,9 +278,8 @@ public static class SceneBuilder
 
 		CameraController cameraController = rig.AddComponent<CameraController>();
 		cameraController.m_turnTransform = turn.transform;
-		// x runs from screen left to screen right, which is world +x to -x here, as the follow expects.
-		cameraController.m_minPosition = new Vector3(1.5f, 0f, 3.5f);
-		cameraController.m_maxPosition = new Vector3(-1.5f, 0f, 9f);
+		cameraController.m_minPosition = new Vector3(-1.5f, 0f, 3.5f);
+		cameraController.m_maxPosition = new Vector3(1.5f, 0f, 9f);
 		cameraController.m_distantionToTurnCamera = 1f;
 		cameraController.m_minAngle = 15f;
 		cameraController.m_maxAngle = 345f;
@@ -395,6 +392,7 @@ public static class SceneBuilder
 		s.Store = store;
 		TweenPosition storeTween = store.AddComponent<TweenPosition>();
 		storeTween.duration = 0.3f;
+		storeTween.enabled = false;
 		m_store = store.AddComponent<StoreController>();
 	}
 
@@ -899,13 +897,13 @@ public static class SceneBuilder
 		launcher.bulletTime = 0.8f;
 
 		// The rope: two ends joined to each other; the first end is tied to a bone, the second to the
-		// scene. The ends float until pulled.
+		// scene. The ends are kinematic until launched, then float until pulled.
 		Weapon rope = WeaponObject("Rope", Weapon.WeaponType.WT_JOINT, 0, 0, Vector3.zero);
 		rope.gameObject.AddComponent<WeaponJointBehavior>();
 		GameObject end1 = Obj("End1", rope.transform, Vector3.zero, LayerWeapon);
 		GameObject end2 = Obj("End2", rope.transform, new Vector3(0f, -0.3f, 0f), LayerWeapon);
-		Rigidbody body1 = Body(end1, 1f, false, false);
-		Rigidbody body2 = Body(end2, 1f, false, false);
+		Rigidbody body1 = Body(end1, 1f, true, false);
+		Rigidbody body2 = Body(end2, 1f, true, false);
 		end1.AddComponent<CharacterJoint>().connectedBody = body2;
 		end2.AddComponent<CharacterJoint>().connectedBody = body1;
 		rope.m_firstJoint = end1;
@@ -1018,7 +1016,7 @@ public static class SceneBuilder
 		audio.phrasesClips = Clips("hey", "stop_it");
 		root.AddComponent<RootMotion.FinalIK.BipedIK>();
 
-		// name, position, size, mass, IK impact (BODY = none)
+		// name, position, size, mass, IK impact
 		object[][] bones =
 		{
 			new object[] { "Pelvis", new Vector3(0f, 1f, 0f), new Vector3(0.3f, 0.2f, 0.2f), 10f, CharacterBoneIK.ImpactType.BODY },
@@ -1050,8 +1048,7 @@ public static class SceneBuilder
 			characterBone.indexBone = bodies.Count - 1;
 			go.AddComponent<Tweener>().moveSpeed = 0.5f;
 			go.GetComponent<Tweener>().rotateSpeed = 0.5f;
-			if ((CharacterBoneIK.ImpactType)b[4] != CharacterBoneIK.ImpactType.BODY)
-				go.AddComponent<CharacterBoneIK>().m_impatType = (CharacterBoneIK.ImpactType)b[4];
+			go.AddComponent<CharacterBoneIK>().m_impatType = (CharacterBoneIK.ImpactType)b[4];
 			bone[go.name] = go.transform;
 		}
 		character.ragdollRigidBodies = bodies.ToArray();

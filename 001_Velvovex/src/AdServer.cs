@@ -223,16 +223,16 @@ namespace Velvovex
             [Obsolete("Use scrAd_Interval_Chance(type)")]
             public float scrAd_Interval_CB_Chance
             {
-                get { return GetParameter("info", "Chartboost", 0);}
+                get { return GetParameter("info", "Chartboost", 0F);}
             }
             [Obsolete("Use scrAd_Interval_Chance(type)")]
             public float scrAd_Interval_AB_Chance
             {
-                get { return GetParameter("info", "AdBuddiz", 0);}
+                get { return GetParameter("info", "AdBuddiz", 0F);}
             }
             public float scrAd_Interval_Chance(AdServerInterstitialType type)
             {
-                return GetParameter("info", type.ToString(), 0);
+                return GetParameter("info", type.ToString(), 0F);
             }
 
             //Tap interval interstitial
@@ -964,17 +964,19 @@ namespace Velvovex
         {
             if (!File.Exists(localFile))
             {
-                if (!File.Exists(PACKED_FILE_PATH))
+                // The packed file ships in Resources, which a built player reads only through Resources.Load.
+                TextAsset packed = Resources.Load("AdServer/DefaultProps") as TextAsset;
+                if (packed == null)
                 {
                     AdServerUtils.LogError("Can't find packed file with default server settings. Generate packed file in editor.");
                     yield break;
                 }
-                File.Copy(PACKED_FILE_PATH, localFile);
+                File.WriteAllText(localFile, packed.text);
             }
 
-            // The Windows editor prefix makes the file URL absolute with a drive root; other
-            // platforms use the path as given.
-            WWW www = new WWW("file://" + (Application.platform == RuntimePlatform.WindowsEditor ? "C:/" : string.Empty) + localFile);
+            // A Windows path starts with its drive, so the file URL takes one more slash there;
+            // other platforms' paths start with their own.
+            WWW www = new WWW("file://" + (Application.platform == RuntimePlatform.WindowsEditor ? "/" : string.Empty) + localFile);
             while (!www.isDone)
             {
                 yield return null;
@@ -1059,15 +1061,16 @@ namespace Velvovex
             {
                 if (!File.Exists(localIconFile))
                 {
-                    if (!File.Exists(PACKED_HOTLINK_ICON_PATH))
+                    Texture2D packedIcon = Resources.Load("AdServer/DefaultHotLinkIcon") as Texture2D;
+                    if (packedIcon == null)
                     {
                         AdServerUtils.LogError("Can't find packed hot link icon. Generate packed file in editor.");
                         yield break;
                     }
-                    File.Copy(PACKED_HOTLINK_ICON_PATH, localIconFile);
+                    File.WriteAllBytes(localIconFile, packedIcon.EncodeToPNG());
                 }
 
-                WWW www = new WWW("file://" + (Application.platform == RuntimePlatform.WindowsEditor ? "C:/" : string.Empty) + localIconFile);
+                WWW www = new WWW("file://" + (Application.platform == RuntimePlatform.WindowsEditor ? "/" : string.Empty) + localIconFile);
                 while (!www.isDone)
                 {
                     yield return null;

@@ -52,6 +52,10 @@ public class AdServerUIHotLinkButton : MonoBehaviour {
         onLoadData();
 	}
 
+    void OnDestroy () {
+        Velvovex.AdServerCustomManager.OnLoadedActualPropertiesFromServer -= onLoadData;
+    }
+
     void OnClick() 
     {
         Velvovex.AdServer.ExecuteHotLink();

@@ -90,6 +90,13 @@ public class CameraController : Singleton<CameraController>
 		EventManager.OnCreatedBullet += OnCreatedBullet;
 	}
 	
+	void OnDestroy()
+	{
+		CharacterChangeController.OnChangedCharacterEvent -= OnChangedCharacter;
+		ScreenColliders.OnCollidersCalculated -= OnCollidersCalculated;
+		EventManager.OnCreatedBullet -= OnCreatedBullet;
+	}
+	
 	void LateUpdate()
 	{				
 		if( !m_cameraFollowWeapon )
@@ -214,13 +221,13 @@ public class CameraController : Singleton<CameraController>
 		newPos.z = transform.position.z;
 		
 		Vector3 direction = (transform.position - m_target.position).normalized;
-		// Holds x still while the rig is inside the min/max band and the target lies on the far
-		// side, so movement is driven only from outside the band.
-		if( transform.position.x > m_minPosition.x && direction.x < 0 )
+		// Holds x still once the rig is past the min/max band and the target lies further out,
+		// so the camera follows inside the band and stops at its edges.
+		if( transform.position.x > m_maxPosition.x && direction.x < 0 )
 		{
 			newPos.x = transform.position.x;
 		}
-		else if( transform.position.x < m_maxPosition.x && direction.x > 0 )
+		else if( transform.position.x < m_minPosition.x && direction.x > 0 )
 		{
 			newPos.x = transform.position.x;
 		}
@@ -271,9 +278,8 @@ public class CameraController : Singleton<CameraController>
 				newPosition.z = m_minPosition.z;
 			}
 			
-			// PositionZ is taken from the position before this step's change, so the colliders lag
-			// one step behind the new depth.
-			PositionZ = transform.position.z - m_minPosition.z;
+			// PositionZ is taken from the new, clamped depth, so the colliders follow the zoom.
+			PositionZ = newPosition.z - m_minPosition.z;
 		}
 		
 		transform.position = newPosition;
@@ -373,7 +379,7 @@ public class CameraController : Singleton<CameraController>
 					// Both fingers must move mostly vertically (|y| above 0.7 of the unit
 					// direction) in about the same direction to count as a tilt rather than a
 					// pinch.
-					if( fingerPreviewPosition.y - secondFingerPreviewPosition.y < 0.1f && Mathf.Abs(fingerPreviewPosition.y) > 0.7f  && Mathf.Abs(secondFingerPreviewPosition.y) > 0.7f )
+					if( Mathf.Abs(fingerPreviewPosition.y - secondFingerPreviewPosition.y) < 0.1f && Mathf.Abs(fingerPreviewPosition.y) > 0.7f  && Mathf.Abs(secondFingerPreviewPosition.y) > 0.7f )
 					{
 						float totalOffset = firstFinger.deltaPosition.y + secondFinger.deltaPosition.y;
 						Turn(totalOffset*0.06f);

@@ -58,8 +58,7 @@ public class CharacterBoneIK : MonoBehaviour
 	{
 		switch (m_impatType)
 		{
-			// BODY sets no solver, so PlayImpact ignores it; but line 878 reads m_currentSolver
-			// and needs a solver there.
+			// BODY sets no solver, so PlayImpact ignores it.
 			case ImpactType.BODY:
 				break;
 			case ImpactType.HEAD:
@@ -79,7 +78,10 @@ public class CharacterBoneIK : MonoBehaviour
 				break;
 		}
 		
-		m_ikSourcePosition = m_currentSolver.IKPosition;
+		if (m_currentSolver != null)
+		{
+			m_ikSourcePosition = m_currentSolver.IKPosition;
+		}
 
         if (m_target == null)
         {
@@ -103,9 +105,10 @@ public class CharacterBoneIK : MonoBehaviour
 
     public static void ClearActiveBones()
     {
-        // Zeroes the weights at once, but any iTween still running keeps calling OnWeightUpdate.
+        // Stops the weight tweens still running and zeroes the weights at once.
         m_activeBones.ForEach(b =>
         {
+            iTween.Stop(b.gameObject);
             b.m_currentSolver.SetIKPositionWeight(0.0f);
             b.m_isIKPlaying = false;
             b.m_isIncreaseWeightCompleted = false;

@@ -97,7 +97,8 @@ public class CharacterGenerateDecals : MonoBehaviour
                         }
                         
                         GenerateDecal(model, dTarget.transform, dTarget.target, dTarget.sideDecal);
-                        oldSide = dTarget.sideDecal;
+                        if (dTarget.enabled)
+                            oldSide = dTarget.sideDecal;
                     }
                 }
 			}

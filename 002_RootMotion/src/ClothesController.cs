@@ -21,6 +21,11 @@ public class ClothesController : Singleton<ClothesController>
 		m_skins = Resources.LoadAll<CharacterSkin>("Clothes/Skins");
 	}
 	
+	void OnDestroy()
+	{
+		CharacterChangeController.OnChangedCharacterEvent -= OnChangedCharacter;
+	}
+	
 	void Start()
 	{	
 	}

@@ -27,6 +27,13 @@ public class GuiPopupBuyMoneyWindow : MonoBehaviour
         GuiEventer.OnShwoMiniGamePanel += OnShowMiniGamePanel;
         GuiEventer.OnShowStore += OnShowStore;
 	}
+
+	void OnDestroy()
+	{
+		GuiEventer.OnShowPopupWindow -= OnShowPopupWindow;
+		GuiEventer.OnShwoMiniGamePanel -= OnShowMiniGamePanel;
+		GuiEventer.OnShowStore -= OnShowStore;
+	}
 	
 	public void ShowWindow() 
 	{

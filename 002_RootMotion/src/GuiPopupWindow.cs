@@ -59,6 +59,13 @@ public class GuiPopupWindow : MonoBehaviour
 		GuiEventer.OnShowPopupWindow += OnShowPopupWindow;
 	}
 	
+	void OnDestroy()
+	{
+		GuiEventer.OnShwoMiniGamePanel -= OnShwoMiniGamePanel;
+		GuiEventer.OnShowStore -= OnShwoMiniGamePanel;
+		GuiEventer.OnShowPopupWindow -= OnShowPopupWindow;
+	}
+	
 	void Update () 
 	{
 	}
@@ -78,6 +85,7 @@ public class GuiPopupWindow : MonoBehaviour
 	
 	public void ShowWindow(WindowType type, string message = "")
 	{
+		CancelInvoke("Hide");
 		gameObject.SetActive(true);
 
 		// The enum value is used as an index into the button and image arrays, so their order must

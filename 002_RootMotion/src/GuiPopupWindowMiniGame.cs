@@ -56,6 +56,13 @@ public class GuiPopupWindowMiniGame : MonoBehaviour
 		GuiEventer.OnShowStore += OnShwoMiniGamePanel;
 	}
 	
+	void OnDestroy()
+	{
+		GuiEventer.OnShwoMiniGamePanel -= OnShwoMiniGamePanel;
+		GuiEventer.OnShowPopupWindow -= OnShowPopupWindow;
+		GuiEventer.OnShowStore -= OnShwoMiniGamePanel;
+	}
+	
 	void Update () 
 	{	
 	}

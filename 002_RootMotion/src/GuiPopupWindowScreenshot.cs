@@ -14,6 +14,13 @@ public class GuiPopupWindowScreenshot : MonoBehaviour
         GuiEventer.OnShowStore += OnShowStore;
     }
 
+    void OnDestroy()
+    {
+        GuiEventer.OnShowPopupWindow -= OnShowPopupWindow;
+        GuiEventer.OnShwoMiniGamePanel -= OnShowMiniGamePanel;
+        GuiEventer.OnShowStore -= OnShowStore;
+    }
+
 	public void ShowWindow() 
 	{
         if (gameObject.activeSelf == false)

@@ -175,6 +175,12 @@ public class InputController : Singleton<InputController> {
         m_rabdolDragTouchIndex = -1;
 	}
 
+    void OnDestroy()
+    {
+        EventManager.OnChangedMiniGame -= OnChangedMiniGame;
+        CharacterChangeController.OnChangedCharacterEvent -= OnChangedCharacter;
+    }
+
     int m_slapTouchIndex;
 
     int m_weaponTouchIndex;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Xml;
+using System.Globalization;
 using System;
 using System.IO;
 using System.Collections.Generic;
@@ -760,12 +761,15 @@ public class RagdollMiniGameController : MiniGameController
 	}
 	
 	/// <summary>
-	/// The search retries at random until it finds an inactive item. If every pooled item is
-	/// active, it recurses until the stack overflows. An empty list makes Random.Range return 0,
-	/// and indexing it throws.
+	/// The search retries at random until it finds an inactive item; it gives null when every
+	/// pooled item is active or the pool is empty.
 	/// </summary>
 	public WeaponFall GetNotActiveWeapon()
 	{
+		if(m_fallWeaponList.TrueForAll(o => o.gameObject.activeSelf))
+		{
+			return null;
+		}
 		var index = UnityEngine.Random.Range(0, m_fallWeaponList.Count);
 		if(!m_fallWeaponList[index].gameObject.activeSelf)
 		{
@@ -779,6 +783,10 @@ public class RagdollMiniGameController : MiniGameController
 	
 	public WeaponFall GetNotActiveBuck()
 	{
+		if(m_fallBuckList.TrueForAll(o => o.gameObject.activeSelf))
+		{
+			return null;
+		}
 		var index = UnityEngine.Random.Range(0, m_fallBuckList.Count);
 		if(!m_fallBuckList[index].gameObject.activeSelf)
 		{
@@ -830,7 +838,7 @@ public class RagdollMiniGameController : MiniGameController
 	private void OnBoughtHeart()
 	{
 		StoreController.Instance.HideStore(true);
-		if(!popupWindowMessage.IsShowed)
+		if(popupWindowMessage.IsShowed)
 		{
 			popupWindowMessage.HideWindow(true);
 		}
@@ -973,40 +981,39 @@ public class RagdollMiniGameController : MiniGameController
 					switch (reader.GetAttribute("name")) 
 					{
 					case "startSpeed":
-						// Convert.ToSingle uses the current culture, so a decimal comma or point
-						// in the file depends on the device locale.
-						startSpeed = Convert.ToSingle(reader.GetAttribute("value"));
+						// Decimals are read with a point whatever the device locale.
+						startSpeed = Convert.ToSingle(reader.GetAttribute("value"), CultureInfo.InvariantCulture);
 						break;
 					case "maxSpeed":
-						maxSpeed = Convert.ToSingle(reader.GetAttribute("value"));
+						maxSpeed = Convert.ToSingle(reader.GetAttribute("value"), CultureInfo.InvariantCulture);
 						break;
 					case "incrementSpeed":
-						incrementSpeed = Convert.ToSingle(reader.GetAttribute("value"));
+						incrementSpeed = Convert.ToSingle(reader.GetAttribute("value"), CultureInfo.InvariantCulture);
 						break;
 					case "startIntervalCreateWeapons":
-						startIntervalCreateWeapons = Convert.ToSingle(reader.GetAttribute("value"));
+						startIntervalCreateWeapons = Convert.ToSingle(reader.GetAttribute("value"), CultureInfo.InvariantCulture);
 						break;
 					case "decrementIntervalCreateWeapons":
-						decrementIntervalCreateWeapons = Convert.ToSingle(reader.GetAttribute("value"));
+						decrementIntervalCreateWeapons = Convert.ToSingle(reader.GetAttribute("value"), CultureInfo.InvariantCulture);
 						break;
 					case "minIntervalCreateWeapons":
-						minIntervalCreateWeapons = Convert.ToSingle(reader.GetAttribute("value"));
+						minIntervalCreateWeapons = Convert.ToSingle(reader.GetAttribute("value"), CultureInfo.InvariantCulture);
 						break;
 
 					case "startIntervalCreateBucks":
-						startIntervalCreateBucks = Convert.ToSingle(reader.GetAttribute("value"));
+						startIntervalCreateBucks = Convert.ToSingle(reader.GetAttribute("value"), CultureInfo.InvariantCulture);
 						break;
 					case "incrementIntervalCreateBucks":
-						incrementIntervalCreateBucks = Convert.ToSingle(reader.GetAttribute("value"));
+						incrementIntervalCreateBucks = Convert.ToSingle(reader.GetAttribute("value"), CultureInfo.InvariantCulture);
 						break;
 					case "maxIntervalCreateBucks":
-						maxIntervalCreateBucks = Convert.ToSingle(reader.GetAttribute("value"));
+						maxIntervalCreateBucks = Convert.ToSingle(reader.GetAttribute("value"), CultureInfo.InvariantCulture);
 						break;
 					case "convertScoreFactor":
 						convertScoreFactor = Convert.ToInt32(reader.GetAttribute("value"));
 						break;
 					case "weaponDamage":
-						weaponDamage = Convert.ToSingle(reader.GetAttribute("value"));
+						weaponDamage = Convert.ToSingle(reader.GetAttribute("value"), CultureInfo.InvariantCulture);
 						break;
 					case "moneyCount":
 						moneyCount = Convert.ToInt32(reader.GetAttribute("value"));

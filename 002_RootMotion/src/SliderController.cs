@@ -98,11 +98,12 @@ public class SliderController : MonoBehaviour, ISlideSender
                         }
                     }
                 }
-                else
+                else if (touch.phase != TouchPhase.Stationary)
                 {
                     m_isDown = false;
 
-                    NotifyTap(Input.mousePosition);
+                    if (!m_isSliding)
+                        NotifyTap(Input.mousePosition);
 
                     NotifySlideEnd(Input.mousePosition);
 

@@ -91,9 +91,8 @@ public class StoreController : Singleton<StoreController>
             m_isShowStore = true;
             m_isHideStore = false;
 
-            // The slide starts from the current position, so calling this mid-tween starts from
-            // wherever the panel is.
-            Vector3 src = transform.localPosition;
+            // The slide starts from the resting position, also when the hide slide still runs.
+            Vector3 src = m_storeTween.enabled ? m_storeTween.from : transform.localPosition;
             m_storeTween.from = src;
 
             src.x += increaseStoreTarget;
@@ -171,8 +170,7 @@ public class StoreController : Singleton<StoreController>
             }
             else
             {
-                // Without animation the finish handler runs at once; the panel is not moved back
-                // here.
+                // Without animation the finish handler runs at once and puts the panel back.
                 HideStoreFinished();
             }
 
@@ -187,6 +185,7 @@ public class StoreController : Singleton<StoreController>
 
     private void HideStoreFinished()
     {
+        transform.localPosition = m_storeTween.from;
     }
 
     public void SetEnabledStore(bool isEnabled)

@@ -109,12 +109,12 @@ public class Weapon : MonoBehaviour
     // Update is called once per frame
     private void Update()
     {
-        // After the delay the weapon returns to its original layer; a kinematic weapon waits. This
-        // runs every frame while m_isCharCollide stays true.
+        // After the delay the weapon returns to its original layer once; a kinematic weapon waits.
         if (m_isCharCollide
             && Time.time - m_charCollideDelayStartTime > m_charCollideDelay
             && !rigidbody.isKinematic)
         {
+            m_isCharCollide = false;
             gameObject.layer = m_layer;
 
 			if (type == WeaponType.WT_STUCK && stuckTrigger != null)
@@ -132,9 +132,9 @@ public class Weapon : MonoBehaviour
 
                 rigidbody.useGravity = true;
             }
-            else if (Input.touchCount > 0)
+            else if (Input.touchCount > sliderTouch.idTouch)
             {
-                // idTouch indexes Input.touches, so it must stay below touchCount or this throws.
+                // idTouch indexes Input.touches, so it must stay below touchCount.
                 if (Input.touches[sliderTouch.idTouch].phase == TouchPhase.Moved)
                 {
                     rigidbody.useGravity = false;

@@ -148,8 +148,10 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 			SetWeapon(weaponName);
 		}
 
-		// Set after SetWeapon, so a later SetWeapon with this name is skipped as already current.
-		m_currWeaponName=setActiveWeaponNameOnStart;
+		// With no saved name the configured start weapon is selected.
+		if(weaponName==string.Empty) {
+			SetWeapon(setActiveWeaponNameOnStart);
+		}
 	}
 	
 	void Update () {

@@ -101,6 +101,7 @@ public class WeaponExplodeBehavior : WeaponBehavior {
 							
 							weapon.CharCollisionDelay(0.4f);
 							weapon.gameObject.transform.parent = null;
+							CharacterChangeController.Instance.CurrentCharacter.stuckWeapons.Remove(weapon.behavior as WeaponStuckBehavior);
 							weapon.rigidbody.AddForce(hitDir * power * expPower * Random.Range(0.1f, 0.2f), ForceMode.Impulse);
 						}
 					}

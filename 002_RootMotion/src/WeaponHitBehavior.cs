@@ -63,12 +63,11 @@ public class WeaponHitBehavior : WeaponBehavior {
 			} else {
 				m_isSleep = false;
 			}
-
-			// Removes objects that have fallen out of the world, but this check only runs while
-			// the object is slow.
-			if (transform.position.y < -1000)
-				m_destroyer.Destroy();
 		}
+
+		// Removes objects that have fallen out of the world.
+		if (transform.position.y < -1000)
+			m_destroyer.Destroy();
 	}
 	
 	void OnCollisionEnter (Collision collision)

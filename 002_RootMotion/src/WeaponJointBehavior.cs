@@ -13,9 +13,7 @@ public class WeaponJointBehavior : WeaponBehavior {
 		int count = transform.childCount;
 		for(int cnt = 0; cnt < count; ++cnt)
 		{
-			// Reads the children of this template object, not of the new copy, so the copy's
-			// bodies are not changed here.
-			Rigidbody body = transform.GetChild(cnt).rigidbody;
+			Rigidbody body = newObj.transform.GetChild(cnt).rigidbody;
 			if(body != null)
 				body.isKinematic = false;
 		}

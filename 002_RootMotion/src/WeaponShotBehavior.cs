@@ -110,16 +110,16 @@ public class WeaponShotBehavior : WeaponBehavior {
 
                 for (int i = 0; i < this.shotCount; i++)
                 {
+					// Each pellet spreads from the aim on its own.
+					Vector3 pelletDir = shotDir;
 					if(rndMinBulletDir != Vector2.zero || rndMaxBulletDir != Vector2.zero)
 					{
-						// Spread accumulates across the pellets in one shot, because shotDir is
-						// not reset inside the loop.
-						shotDir.x += Random.Range(rndMinBulletDir.x, rndMaxBulletDir.x);
-						shotDir.y += Random.Range(rndMinBulletDir.y, rndMaxBulletDir.y);
+						pelletDir.x += Random.Range(rndMinBulletDir.x, rndMaxBulletDir.x);
+						pelletDir.y += Random.Range(rndMinBulletDir.y, rndMaxBulletDir.y);
 					}
 
 					// Only the first pellet triggers the muzzle particle.
-					CreateBullet(shotDir, -1, rndPosV3, isSniperMode, i < 1);
+					CreateBullet(pelletDir, -1, rndPosV3, isSniperMode, i < 1);
 				}
 
 				if (bulletTargets.Length > 0) {

@@ -148,6 +148,14 @@ namespace UnityEngine
 				string n = Path.GetFileName(f);
 				if (n == file || n.StartsWith(file + ".") && !n.EndsWith(".meta"))
 				{
+					// As Unity imports them, a .png is a texture and any other file a text asset.
+					if (n.EndsWith(".png"))
+					{
+						Texture2D texture = new Texture2D(1, 1);
+						texture.LoadImage(File.ReadAllBytes(f));
+						texture.name = file;
+						return texture;
+					}
 					TextAsset asset = new TextAsset(File.ReadAllBytes(f));
 					asset.name = file;
 					return asset;

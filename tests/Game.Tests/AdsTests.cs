@@ -78,6 +78,11 @@ public class AdsTests : PartTest
 		Assert.Empty(Ads);
 		Tap(1);
 		Assert.Single(Ads);
+		// The server's fractional weights share the ads between the networks.
+		Tap(16 * 19);
+		Assert.Equal(20, Ads.Count);
+		Assert.Contains("Chartboost", Ads);
+		Assert.Contains("AdBuddiz", Ads);
 	}
 
 	[Fact]

@@ -24,9 +24,9 @@ public class DebugAndEffectsTests : PartTest
 		Assert.True(Logged("walk : 2 : 1"));
 		int from = Log.Count;
 		Player.Key(KeyCode.Space);
-		Player.Key(KeyCode.LeftArrow);
-		Player.Key(KeyCode.LeftArrow);
 		Player.Key(KeyCode.RightArrow);
+		Player.Key(KeyCode.RightArrow);
+		Player.Key(KeyCode.LeftArrow);
 		Assert.Equal(new string[] { "1", "2", "3", "2" }, Log.GetRange(from, Log.Count - from));
 	}
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -67,6 +68,11 @@ public class MiniGameTests : PartTest
 	[Fact]
 	public void AfterTheFirstCoinMoneyFallsEveryFifthOfASecond()
 	{
+		// On a device whose locale writes decimals with a comma.
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
 		Start();
 		Click("MiniGamesButton", "RagdollGameButton", "PlayButton");
 		while (Scene.RagdollMiniGame.startCountLabel.gameObject.activeSelf)
@@ -75,6 +81,7 @@ public class MiniGameTests : PartTest
 		int falling = 0;
 		foreach (WeaponFall item in (WeaponFall[])Object.FindObjectsOfType(typeof(WeaponFall)))
 			falling += item.isBuck ? 1 : 0;
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Assert.True(falling >= 5, falling + " coins falling");
 	}
 

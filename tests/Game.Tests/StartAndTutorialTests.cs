@@ -59,6 +59,7 @@ public class StartAndTutorialTests : PlayTest
 		Assert.Equal("done", Step());
 		Assert.False(IsInputLocked);
 		Assert.Equal(Character.CharState.CS_NORMAL, Character.charState);
+		Assert.False(Logged("Error:"), string.Join("\n", Log));
 	}
 
 	[Fact]
