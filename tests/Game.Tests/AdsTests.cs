@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using AdServer = Velvovex.AdServer;
 
-// Jobs 17 (ads), 18 (hot link and cross-promotion) and 19 (analytics).
+// Ads, the hot link and cross-promotion, and analytics.
 public class AdsTests : PartTest
 {
 	private const string Packed = "https://store.example/apps/default";

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Job 11: the camera's zoom, tilt, its screen colliders and its follow of the head.
+// The camera's zoom, tilt, its screen colliders and its follow of the head.
 public class CameraTests : PlayTest
 {
 	private static Transform Rig
@@ -17,7 +17,7 @@ public class CameraTests : PlayTest
 	}
 
 	[Fact]
-	public void Job11_KeysAndPinchZoomAndTiltCameraAndMoveItsColliders()
+	public void KeysAndPinchZoomAndTiltCameraAndMoveItsColliders()
 	{
 		StartSaved();
 		ScreenColliders walls = ScreenColliders.Instance;

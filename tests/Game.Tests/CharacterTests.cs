@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Jobs 8-10: dragging the ragdoll, strength with knock-out and recovery, idle life.
+// Dragging the ragdoll, strength with knock-out and recovery, idle life.
 public class CharacterTests : PlayTest
 {
 	private string Playing()
@@ -21,7 +21,7 @@ public class CharacterTests : PlayTest
 	}
 
 	[Fact]
-	public void Job08_DragMovesBoneUnderFingerThenLeavesFreeRagdoll()
+	public void DragMovesBoneUnderFingerThenLeavesFreeRagdoll()
 	{
 		StartSaved();
 		Player.Swipe(480f, 291f, 300f, 400f);
@@ -44,7 +44,7 @@ public class CharacterTests : PlayTest
 	}
 
 	[Fact]
-	public void Job09_KnockOutCountsDownThenStrengthAndPoseComeBack()
+	public void KnockOutCountsDownThenStrengthAndPoseComeBack()
 	{
 		StartSaved("currWeapon", "Bomb");
 		for (int i = 0; i < 5 && !Character.IsZeroStrength; i++)
@@ -103,7 +103,7 @@ public class CharacterTests : PlayTest
 	}
 
 	[Fact]
-	public void Job10_IdleLifePlaysRandomClipWithSoundThenGoesBackToIdle()
+	public void IdleLifePlaysRandomClipWithSoundThenGoesBackToIdle()
 	{
 		StartSaved();
 		Player.Wait(5.5f);

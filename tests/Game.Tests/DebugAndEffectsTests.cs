@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 21 (debug helpers) and 22 (effects).
+// Debug helpers and effects.
 public class DebugAndEffectsTests : PartTest
 {
 	[Fact]

@@ -3,7 +3,7 @@ using System.Globalization;
 using UnityEngine;
 using Xunit;
 
-// Job 14: the ragdoll mini-game.
+// The ragdoll mini-game.
 public class MiniGameTests : PartTest
 {
 	private int Score(UILabel label)

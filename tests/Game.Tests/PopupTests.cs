@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Jobs 15 (back key and popups) and 16 (sound).
+// The back key and popups, and sound.
 public class PopupTests : PartTest
 {
 	private void Back()

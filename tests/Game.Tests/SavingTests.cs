@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 20: saving.
+// Saving.
 public class SavingTests : PartTest
 {
 	// Turns the sound off and spends 500 of 1000 coins on a weapon, a hat, a skin and a heart.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1-2: starting the game and the first run's tutorial.
+// Starting the game and the first run's tutorial.
 public class StartAndTutorialTests : PlayTest
 {
 	private string Step()
@@ -45,7 +45,7 @@ public class StartAndTutorialTests : PlayTest
 	}
 
 	[Fact]
-	public void Job01_StartRestoresSavedGameAndSkipsTutorial()
+	public void StartRestoresSavedGameAndSkipsTutorial()
 	{
 		StartSaved("PlayerMoney", 250, "PlayerHearts", 5, "sound", 0, "currWeapon", "Axe", "currentHat", "Cap", "currentSkin", "Zombie");
 		Assert.Equal("250", MoneyBar.Instance.label.text);
@@ -77,7 +77,7 @@ public class StartAndTutorialTests : PlayTest
 	}
 
 	[Fact]
-	public void Job02_TutorialRunsItsStepsInOrderThenUnlocksInput()
+	public void TutorialRunsItsStepsInOrderThenUnlocksInput()
 	{
 		Start(true);
 		List<string> steps = new List<string> { Step() };

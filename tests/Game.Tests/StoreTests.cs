@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 12 (store) and 13 (in-app purchase).
+// The store and in-app purchase.
 public class StoreTests : PartTest
 {
 	[Fact]

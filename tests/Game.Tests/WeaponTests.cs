@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Jobs 3-7: thrown weapons, swipe steering, guns, sniper mode and the joint weapon.
+// Thrown weapons, swipe steering, guns, sniper mode and the joint weapon.
 public class WeaponTests : PlayTest
 {
 	private static List<Weapon> Thrown(string name)
@@ -12,7 +12,7 @@ public class WeaponTests : PlayTest
 	}
 
 	[Fact]
-	public void Job03_ThrownKnifeHitsLowersStrengthEarnsMoneyAndIsRemoved()
+	public void ThrownKnifeHitsLowersStrengthEarnsMoneyAndIsRemoved()
 	{
 		StartSaved("currWeapon", "Knife");
 		Player.Tap(720f, 200f);
@@ -133,7 +133,7 @@ public class WeaponTests : PlayTest
 	}
 
 	[Fact]
-	public void Job04_SwipeUpOrDownSteersTheKnifeThatWayAndItStillHits()
+	public void SwipeUpOrDownSteersTheKnifeThatWayAndItStillHits()
 	{
 		StartSaved("currWeapon", "Knife");
 		foreach (float dy in new float[] { 35f, -35f })
@@ -152,7 +152,7 @@ public class WeaponTests : PlayTest
 	}
 
 	[Fact]
-	public void Job05_HeldGunFollowsFingerAndFires()
+	public void HeldGunFollowsFingerAndFires()
 	{
 		StartSaved("currWeapon", "Pistol");
 		List<Vector3> guns = new List<Vector3>();
@@ -208,7 +208,7 @@ public class WeaponTests : PlayTest
 	}
 
 	[Fact]
-	public void Job06_SniperShotStartsAtCameraAndCameraComesBack()
+	public void SniperShotStartsAtCameraAndCameraComesBack()
 	{
 		StartSaved("currWeapon", "Knife");
 		Vector3 camera = Camera.main.transform.position;
@@ -255,7 +255,7 @@ public class WeaponTests : PlayTest
 	}
 
 	[Fact]
-	public void Job07_RopeTiesBoneAndHangsRagdollWhereTapped()
+	public void RopeTiesBoneAndHangsRagdollWhereTapped()
 	{
 		StartSaved("currWeapon", "Rope");
 		Player.Tap(300f, 500f);
