@@ -68,11 +68,8 @@ public class WeaponBehavior : MonoBehaviour
     /// </summary>
     public virtual Vector3 CameraDirection(Vector3 point)
     {
-        Vector3 dir = Vector3.zero;
         Vector3 screenPoint = Camera.main.WorldToScreenPoint(point);
-        dir = Camera.main.ScreenPointToRay(screenPoint).direction.normalized;
-
-        return dir;
+        return Camera.main.ScreenPointToRay(screenPoint).direction.normalized;
     }
 
     public virtual Vector3 CameraDirection()

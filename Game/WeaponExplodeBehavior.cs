@@ -125,16 +125,15 @@ public class WeaponExplodeBehavior : WeaponBehavior {
 	
 	public override void UpdateForward(Vector3 dir)
 	{
-		Vector3 hitDir = dir;
 		switch(dirType) {
 		case Weapon.DirType.DT_FORWARD:
-			transform.forward = hitDir;
+			transform.forward = dir;
 			break;
 		case Weapon.DirType.DT_UP:
-			transform.up = hitDir;
+			transform.up = dir;
 			break;
 		case Weapon.DirType.DT_RIGHT:
-			transform.right = hitDir;
+			transform.right = dir;
 			break;
 		}
 	}

@@ -31,16 +31,16 @@ public class WeaponHitBehavior : WeaponBehavior {
 		
 		charLayer = WeaponController.Instance.layerChar;
 		
-		Vector3 turnageParam = turque;
+		Vector3 torque = turque;
 		if(randomTorqueFactor != Vector3.zero)
 		{
-			turnageParam.x = Random.Range(turnageParam.x - randomTorqueFactor.x, turnageParam.x + randomTorqueFactor.x);
-			turnageParam.y = Random.Range(turnageParam.y - randomTorqueFactor.y, turnageParam.y + randomTorqueFactor.y);
-			turnageParam.z = Random.Range(turnageParam.z - randomTorqueFactor.z, turnageParam.z + randomTorqueFactor.z);
+			torque.x = Random.Range(torque.x - randomTorqueFactor.x, torque.x + randomTorqueFactor.x);
+			torque.y = Random.Range(torque.y - randomTorqueFactor.y, torque.y + randomTorqueFactor.y);
+			torque.z = Random.Range(torque.z - randomTorqueFactor.z, torque.z + randomTorqueFactor.z);
 		}
 		// The torque spins the thrown object; each axis is randomised by up to plus or minus
 		// randomTorqueFactor.
-		rigidbody.AddRelativeTorque(turnageParam, ForceMode.Impulse);
+		rigidbody.AddRelativeTorque(torque, ForceMode.Impulse);
 	}
 	
 	void Update ()
@@ -107,8 +107,8 @@ public class WeaponHitBehavior : WeaponBehavior {
 							} else {
 								if(bone.character.charState ==  Character.CharState.CS_NORMAL)
 								{
-									float p = WeaponController.Instance.targetWeapon.transform.position.x;
-									if(transform.position.x > p)
+									float targetX = WeaponController.Instance.targetWeapon.transform.position.x;
+									if(transform.position.x > targetX)
 									{
 										if(bone.character.charAnimStae != Character.CharAnimState.CAS_RIGHT_HIT)
 											bone.character.SetAnimState(Character.CharAnimState.CAS_RIGHT_HIT, 0);
@@ -150,7 +150,6 @@ public class WeaponHitBehavior : WeaponBehavior {
 					forcePos.y += Random.Range(120.0f, 180.0f);
 					weapon.rigidbody.AddForce(forcePos, ForceMode.Impulse);
 					
-					int nCount = CharacterChangeController.Instance.CurrentCharacter.stuckWeapons.Count;
 					WeaponStuckBehavior stuckBehavior = weapon.behavior as WeaponStuckBehavior;
 					// The freed weapon must leave the character's stuckWeapons list so it is no
 					// longer treated as stuck.
@@ -162,16 +161,15 @@ public class WeaponHitBehavior : WeaponBehavior {
 	
 	public override void UpdateForward(Vector3 dir)
 	{
-		Vector3 hitDir = dir;
 		switch(dirType) {
 		case Weapon.DirType.DT_FORWARD:
-			transform.forward = hitDir;
+			transform.forward = dir;
 			break;
 		case Weapon.DirType.DT_UP:
-			transform.up = hitDir;
+			transform.up = dir;
 			break;
 		case Weapon.DirType.DT_RIGHT:
-			transform.right = hitDir;
+			transform.right = dir;
 			break;
 		}
 	}
@@ -211,16 +209,15 @@ public class WeaponHitBehavior : WeaponBehavior {
 
 		if(isSetDir)
 		{
-			Vector3 dir = direction;
 			switch(dirType) {
 			case Weapon.DirType.DT_FORWARD:
-				newObj.transform.forward = dir;
+				newObj.transform.forward = direction;
 				break;
 			case Weapon.DirType.DT_UP:
-				newObj.transform.up = dir;
+				newObj.transform.up = direction;
 				break;
 			case Weapon.DirType.DT_RIGHT:
-				newObj.transform.right = dir;
+				newObj.transform.right = direction;
 				break;
 			}
 		}

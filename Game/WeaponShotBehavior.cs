@@ -65,9 +65,7 @@ public class WeaponShotBehavior : WeaponBehavior {
         newObj.SetActive( false );
 
 
-        Weapon weapon = newObj.GetComponent<Weapon>();
-
-        return weapon;
+        return newObj.GetComponent<Weapon>();
     }
 
     public override void Destroy()
@@ -98,13 +96,13 @@ public class WeaponShotBehavior : WeaponBehavior {
 				// Recoil nudges the gun back along forward by recoilFactor on each shot.
 				transform.position -= dirBullet * recoilFactor;
 
-				Vector3 rndPosV3 = Vector3.zero;
+				Vector3 bulletPos = Vector3.zero;
 
 				m_createBulletTime = Time.time;
 				Vector3 shotDir = transform.forward * -1.0f;
 				if (isSniperMode) {
 					shotDir = dir;
-					rndPosV3 = pos;
+					bulletPos = pos;
 				}
 
 
@@ -119,11 +117,11 @@ public class WeaponShotBehavior : WeaponBehavior {
 					}
 
 					// Only the first pellet triggers the muzzle particle.
-					CreateBullet(pelletDir, -1, rndPosV3, isSniperMode, i < 1);
+					CreateBullet(pelletDir, -1, bulletPos, isSniperMode, i < 1);
 				}
 
 				if (bulletTargets.Length > 0) {
-					StartCoroutine (CreateBullets(shotDir, rndPosV3, isSniperMode));
+					StartCoroutine (CreateBullets(shotDir, bulletPos, isSniperMode));
 				}
 
 			}
@@ -153,7 +151,7 @@ public class WeaponShotBehavior : WeaponBehavior {
 
 	}
 
-	public void CreateBullet( Vector3 bulletDir, int targetCount, Vector3 position, bool isSniperMode = false, bool isParticlePlay = true ) {
+	public void CreateBullet( Vector3 bulletDir, int targetIndex, Vector3 position, bool isSniperMode = false, bool isParticlePlay = true ) {
 		GameObject newObj = (GameObject)Instantiate(bulletObject.gameObject);
 		WeaponBullet bullet = newObj.GetComponent<WeaponBullet>();
 		bullet.Init(bulletDir, damage, bulletPower);
@@ -165,8 +163,8 @@ public class WeaponShotBehavior : WeaponBehavior {
 		if(isSniperMode) {
 			bullet.transform.position = position;
 		}
-		else if( targetCount >= 0 ) {
-			bullet.transform.position = bulletTargets[targetCount].position;
+		else if( targetIndex >= 0 ) {
+			bullet.transform.position = bulletTargets[targetIndex].position;
 		}
 		else {
 			bullet.transform.position = targetBullet.position;
@@ -187,8 +185,8 @@ public class WeaponShotBehavior : WeaponBehavior {
 				{
 					particle.SetActive(true);
 					particle.particleSystem.Play ();
-					if(targetCount >= 0)
-						particle.transform.position = bulletTargets[targetCount].position;
+					if(targetIndex >= 0)
+						particle.transform.position = bulletTargets[targetIndex].position;
 					break; 
 				}
 			}

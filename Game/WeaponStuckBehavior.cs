@@ -202,17 +202,16 @@ public class WeaponStuckBehavior : WeaponBehavior
 		GameObject tvObj = GameObject.Instantiate(gameObject) as GameObject;
 		if(isSetDir)
 		{
-			Vector3 tvForward = direction;
 		    switch(dirType)
 		    {
 		        case DirType.DT_FORWARD:
-					tvObj.transform.forward = tvForward; 
+					tvObj.transform.forward = direction; 
 					break;
 				case DirType.DT_UP:
-					tvObj.transform.up = tvForward;
+					tvObj.transform.up = direction;
 					break;
 				case DirType.DT_RIGHT:
-		            tvObj.transform.right = tvForward;
+		            tvObj.transform.right = direction;
 		            break;
 		    }
 		}
@@ -244,23 +243,21 @@ public class WeaponStuckBehavior : WeaponBehavior
             AudioSystem.Instance.Play(tvObj.audio, true, false);
         }
 			
-		Weapon tvWpn = tvObj.GetComponent<Weapon>();
-		return tvWpn;
+		return tvObj.GetComponent<Weapon>();
 	}
 	
 	public override void UpdateForward (Vector3 dir)
 	{
-		Vector3 tvForward = dir;
 	    switch(dirType)
 	    {
 	        case DirType.DT_FORWARD:
-				transform.forward = tvForward; 
+				transform.forward = dir; 
 				break;
 			case DirType.DT_UP:
-				transform.up = tvForward;
+				transform.up = dir;
 				break;
 			case DirType.DT_RIGHT:
-	            transform.right = tvForward;
+	            transform.right = dir;
 	            break;
 	    }
 	    if (rotateAngle != Vector3.zero)
