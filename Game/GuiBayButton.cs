@@ -128,7 +128,6 @@ public class GuiBayButton : MonoBehaviour {
 				float deltaX=100f;
 				float deltaY=100f;
 				if(size.x>size.y) {
-					float diff=size.x-size.y;
 					deltaX+=Utils.RelPrecent(size.y,size.x);
 				} else if(size.x<size.y) {
 					deltaY+=Utils.RelPrecent(size.x,size.y);
@@ -142,26 +141,26 @@ public class GuiBayButton : MonoBehaviour {
 		if(childObject!=null) {
             UILabel captionLabel = childObject.GetComponent<UILabel>();
 			if(captionLabel!=null) {
-				string textL=name;
-				string textU="buy " + name;
+				string boughtText=name;
+				string buyText="buy " + name;
 				switch (typeWord) {
 				case TypeWord.TW_UPPER:
-					textL=textL.ToUpper();
-					textU=textU.ToUpper();
+					boughtText=boughtText.ToUpper();
+					buyText=buyText.ToUpper();
 					break;
 				case TypeWord.TW_LOWER:
-					textL=textL.ToLower();
-					textU=textU.ToLower();
+					boughtText=boughtText.ToLower();
+					buyText=buyText.ToLower();
 					break;
 					case TypeWord.TW_CAPITAL:
-					textL=Utils.ConvertCapitalWord(name);
-					textU="Buy " + Utils.ConvertCapitalWord(name);
+					boughtText=Utils.ConvertCapitalWord(name);
+					buyText="Buy " + Utils.ConvertCapitalWord(name);
 					break;
 				}
 				if(isBought) {
-					captionLabel.text=textL;
+					captionLabel.text=boughtText;
 				} else {
-					captionLabel.text=textU;
+					captionLabel.text=buyText;
 				}
 			}
 		}

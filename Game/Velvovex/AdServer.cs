@@ -676,20 +676,20 @@ namespace Velvovex
         #region PublicMethods
         public static bool ShowInterstitial(string interstitialCode, Action OnClosed)
         {
-            var left = FindScreenAdProperties(interstitialCode);
-            bool enabled = left != null && left.Value.isEnabled && left.Value.scrAd_isCustom;
+            var customAd = FindScreenAdProperties(interstitialCode);
+            bool enabled = customAd != null && customAd.Value.isEnabled && customAd.Value.scrAd_isCustom;
             if (!enabled)
                 return false;
             
-            AdServerProperty prop = left.Value;
+            AdServerProperty prop = customAd.Value;
 
             //increment interstitial loading num
             //for show at periodic call num
             int period = prop.scrAd_Custom_period;
-            int num = IncShowNumForInterstitial(interstitialCode);
+            int showNum = IncShowNumForInterstitial(interstitialCode);
             // Shows on calls 0, period, 2·period, and so on. For example, with everycall 3 it
             // shows on the 1st, 4th and 7th calls. A period of 0 or less shows on every call.
-            if (period <= 0 || num % period == 0)
+            if (period <= 0 || showNum % period == 0)
             {
                 return ShowInterstitialWithProps(prop, OnClosed);
                     
@@ -945,8 +945,7 @@ namespace Velvovex
                 // its last good content.
                 if (AdServerUtils.ParseReceivedPropertiesWithoutErrors(www.text, url))
                 {
-                    string content = www.text;
-                    File.WriteAllText(localFile, content);
+                    File.WriteAllText(localFile, www.text);
                     // Reloads from the file just written so that parsing and the interval timer
                     // resets go through one path.
                     yield return customManager.StartCoroutine(LoadPropertesFromLocal());
@@ -993,9 +992,9 @@ namespace Velvovex
             AdServerProperty? AppProps;
             AdServerProperty? LinkProps;
             AdServerUtils.ParseProperties(content, out AppProps, out ScreenAdsProperties, out BannersProperties, out LinkProps);
-            if (AppProps != null && AppProps != null)
+            if (AppProps != null)
                 AppProperties = AppProps.Value;
-            if (LinkProps != null && LinkProps != null)
+            if (LinkProps != null)
                 LinksProperties = LinkProps.Value;
             //config for Time interstitial
             var time_props = FindScreenAdProperties("interval");
