@@ -46,8 +46,6 @@ public class CharacterGenerateDecals : MonoBehaviour
 			Camera.main.orthographicSize = 1;
 	        Camera.main.transform.position = characterPos;
 
-            Vector3 camForward = Camera.main.transform.forward;
-
             CharacterSetYaw(m_character.transform.eulerAngles.y + characterYawOffset);
             
 		}

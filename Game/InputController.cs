@@ -275,9 +275,7 @@ public class InputController : Singleton<InputController> {
     public bool IsFocus(Vector3 position)
     {
         Ray _Ray = m_uiCamera.ScreenPointToRay(position);
-        bool _IsHit = Physics.Raycast(_Ray, 1000.0f, m_uiCamera.cullingMask);
-
-        return _IsHit;
+        return Physics.Raycast(_Ray, 1000.0f, m_uiCamera.cullingMask);
     }
 
     public bool GetTouchByFinger(int index, out Touch touch)

@@ -45,7 +45,7 @@ public class MoceanController : Singleton<MoceanController>
 		
 		MoPubCrossManager.onAdLoadedEvent += OnAdLoadedEvent;
 		
-		EventManager.OnChangedMiniGame += (OnChangedMiniGame);
+		EventManager.OnChangedMiniGame += OnChangedMiniGame;
 		
 		// Для показа баннера во время брифинга
 		m_bannerAnchorHide.SetActive(true);

@@ -450,8 +450,7 @@ public class RagdollMiniGameController : MiniGameController
 	{
 		// Strength is mapped to the 0..1 slider by dividing by 100. Example: 45 strength gives
 		// 0.45.
-		float v = value * 0.01f;
-		heartSlider.sliderValue = v;
+		heartSlider.sliderValue = value * 0.01f;
 	}
 	
 	/// <summary>
@@ -878,7 +877,7 @@ public class RagdollMiniGameController : MiniGameController
 				popupWindowMiniGame.isEscapeKeyResponds = false;
 				popupWindowMiniGame.closeButton.SetActive(false);
 			}
-			else if(!pupupWindowScreenshot.gameObject.gameObject.activeSelf)
+			else if(!pupupWindowScreenshot.gameObject.activeSelf)
 			{
 				GameController.Instance.SetState(GameController.GameState.GS_PLAY);
 			}
@@ -969,9 +968,7 @@ public class RagdollMiniGameController : MiniGameController
 			reader.XmlResolver = null;
 			while (reader.Read()) 
 			{
-				var nType = reader.NodeType;
-				
-				switch (nType) 
+				switch (reader.NodeType) 
 				{
 				case XmlNodeType.Element:
 					

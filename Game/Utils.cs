@@ -84,17 +84,13 @@ public class Utils : MonoBehaviour
     {
         // Growth of max over min in percent, for example min 50 and max 75 give 50. A min of zero
         // divides by zero.
-        float precent = (max - min) / min * 100;
-		
-        return precent;
+        return (max - min) / min * 100;
     }
 
     public static float ValuePrecent(float val, float precent)
     {
         // Reduces val by the given percent, for example val 200 and percent 25 give 150.
-        float q = val - val / 100.0f * precent;
-		
-        return q;
+        return val - val / 100.0f * precent;
     }
 	
     /// <summary>

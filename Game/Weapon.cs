@@ -242,7 +242,7 @@ public class Weapon : MonoBehaviour
         // A force above 40 breaks the joint, which the coroutine below detects.
         joint.breakForce = 40;
 		
-        m_jointToCharacter = joint as Joint;
+        m_jointToCharacter = joint;
 		
         StartCoroutine(CheckBreakSecondJoint());
 		
