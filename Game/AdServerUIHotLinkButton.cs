@@ -66,9 +66,7 @@ public class AdServerUIHotLinkButton : MonoBehaviour {
 				// get a reference to the mainTexture property if found, as it's only found in newer NGUI versions.
 		PropertyInfo p = typeof(UITexture).GetProperty("mainTexture",BindingFlags.Instance|BindingFlags.Public| BindingFlags.SetProperty);
 		// A read-only mainTexture is treated the same as a missing one.
-		bool tmpBool = (p != null) && p.CanWrite;
-		
-		if (tmpBool)
+		if ((p != null) && p.CanWrite)
 			_v3Property = p;
 		else
 			_v3Property = null;

@@ -291,10 +291,10 @@ public class CameraController : Singleton<CameraController>
 		calcPosition.z = Camera.main.transform.position.z;
 		
 		Vector3 worldPos = Camera.main.ViewportToWorldPoint(calcPosition);
-		Vector3 testColliderPos = Singleton<ScreenColliders>.Instance.bodyTop.transform.position;
-		testColliderPos.y = worldPos.y;
+		Vector3 topColliderPos = Singleton<ScreenColliders>.Instance.bodyTop.transform.position;
+		topColliderPos.y = worldPos.y;
 		
-		Singleton<ScreenColliders>.Instance.bodyTop.transform.position = testColliderPos;
+		Singleton<ScreenColliders>.Instance.bodyTop.transform.position = topColliderPos;
 	}
 	
 	public void Turn(float angle)
@@ -373,13 +373,13 @@ public class CameraController : Singleton<CameraController>
 					
 					m_isUsedCamera = true;
 
-					Vector3 fingerPreviewPosition = (m_firstFingerPreviousPosition - firstFinger.position).normalized;
-					Vector3 secondFingerPreviewPosition = (m_secondFingerPreviousPosition - secondFinger.position).normalized;
+					Vector3 firstFingerDirection = (m_firstFingerPreviousPosition - firstFinger.position).normalized;
+					Vector3 secondFingerDirection = (m_secondFingerPreviousPosition - secondFinger.position).normalized;
 				
 					// Both fingers must move mostly vertically (|y| above 0.7 of the unit
 					// direction) in about the same direction to count as a tilt rather than a
 					// pinch.
-					if( Mathf.Abs(fingerPreviewPosition.y - secondFingerPreviewPosition.y) < 0.1f && Mathf.Abs(fingerPreviewPosition.y) > 0.7f  && Mathf.Abs(secondFingerPreviewPosition.y) > 0.7f )
+					if( Mathf.Abs(firstFingerDirection.y - secondFingerDirection.y) < 0.1f && Mathf.Abs(firstFingerDirection.y) > 0.7f  && Mathf.Abs(secondFingerDirection.y) > 0.7f )
 					{
 						float totalOffset = firstFinger.deltaPosition.y + secondFinger.deltaPosition.y;
 						Turn(totalOffset*0.06f);

@@ -80,14 +80,13 @@ public class CharacterBone : MonoBehaviour
     {	
         side = SideDecal.SD_BACK;
         Vector3 hit = (point - transform.position).normalized;
-        // dot1 is an angle in degrees (0 to 180), not a dot product; dot2 is the sign of the
-        // forward component.
-        float dot1 = Vector3.Angle(transform.up, hit); // [0..180]
-        float dot2 = Vector3.Dot(transform.forward, hit);
+        // upAngle is in degrees (0 to 180); the sign of forwardDot tells the front half from the back.
+        float upAngle = Vector3.Angle(transform.up, hit); // [0..180]
+        float forwardDot = Vector3.Dot(transform.forward, hit);
 		
 		if (boneDecalSide == BoneDecalSide.BDS_BACK_FRONT)
 		{
-        	if (dot2 < 0)
+        	if (forwardDot < 0)
         	{
 				side = SideDecal.SD_BACK;
         	}
@@ -100,17 +99,17 @@ public class CharacterBone : MonoBehaviour
 		{
 			// The thresholds differ between the positive and negative forward halves (125/45 and
 			// 110/55), so the side bands are not symmetric. The method always returns true.
-			if (dot2 >= 0)
+			if (forwardDot >= 0)
 	        {
-	            if (dot1 > 125) side = SideDecal.SD_BACK;
-	            else if (dot1 > 45) side = SideDecal.SD_LEFT;
-	            else if (dot1 >= 0) side = SideDecal.SD_FRONT;
+	            if (upAngle > 125) side = SideDecal.SD_BACK;
+	            else if (upAngle > 45) side = SideDecal.SD_LEFT;
+	            else if (upAngle >= 0) side = SideDecal.SD_FRONT;
 	        }
 	        else
 	        {
-	            if (dot1 > 110) side = SideDecal.SD_BACK;
-	            else if (dot1 > 55) side = SideDecal.SD_RIGHT;
-	            else if (dot1 >= 0) side = SideDecal.SD_FRONT;
+	            if (upAngle > 110) side = SideDecal.SD_BACK;
+	            else if (upAngle > 55) side = SideDecal.SD_RIGHT;
+	            else if (upAngle >= 0) side = SideDecal.SD_FRONT;
 	        }
 		}
 		

@@ -48,10 +48,10 @@ public class ClothesController : Singleton<ClothesController>
 		m_currentCharacter = character;
 		
 		// An empty saved name means nothing was chosen, so no hat or skin is applied.
-		string objName = PlayerPrefs.GetString("currentHat", string.Empty);
-		if( objName != string.Empty )
+		string hatName = PlayerPrefs.GetString("currentHat", string.Empty);
+		if( hatName != string.Empty )
 		{
-			DressHat(objName);
+			DressHat(hatName);
 		}
 		
 		string skinName = PlayerPrefs.GetString("currentSkin", string.Empty);

@@ -10,14 +10,14 @@ public class ShowPosition : MonoBehaviour
 	
 	private void OnGUI()
 	{
-		Rect pos = new Rect(200, 0, 90, 25);
-		GUI.TextArea (pos, transform.localPosition.x.ToString());
+		Rect xRect = new Rect(200, 0, 90, 25);
+		GUI.TextArea (xRect, transform.localPosition.x.ToString());
 		
-		Rect pos2 = new Rect(300, 0, 90, 25);
-		GUI.TextArea (pos2, transform.localPosition.y.ToString());
+		Rect yRect = new Rect(300, 0, 90, 25);
+		GUI.TextArea (yRect, transform.localPosition.y.ToString());
 		
-		Rect pos3 = new Rect(400, 0, 90, 25);
-		GUI.TextArea (pos3, transform.localPosition.z.ToString());
+		Rect zRect = new Rect(400, 0, 90, 25);
+		GUI.TextArea (zRect, transform.localPosition.z.ToString());
 		
 		
 		if (GUI.Button(new Rect(0,100,50,30),"<< x"))

@@ -96,10 +96,10 @@ public class WeaponBullet : MonoBehaviour {
 						{
 							if(bone.character.charState ==  Character.CharState.CS_NORMAL)
 							{
-								float p = Singleton<WeaponController>.Instance.targetWeapon.transform.position.x;
+								float targetX = Singleton<WeaponController>.Instance.targetWeapon.transform.position.x;
 								// Side is chosen by comparing the bullet's x with the target
 								// weapon's x.
-								if(transform.position.x > p)
+								if(transform.position.x > targetX)
 									bone.character.SetAnimState(Character.CharAnimState.CAS_RIGHT_HIT, 0);
 								else 
 									bone.character.SetAnimState(Character.CharAnimState.CAS_LEFT_HIT, 0);

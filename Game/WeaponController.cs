@@ -207,9 +207,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 			// Keeps the spawn point inside the screen-edge margins.
 			position=ScreenColliders.Instance.CorrectPoisition(position,marginBorderLeft,marginBorderRight,
                                                                marginBorderTop,marginBorderBottom);
-			Weapon weapon=m_currWeaponPrefab.InitWeapon(position, direction, increaseForce, isAddForce);
-			
-			newWeapon=weapon;
+			newWeapon=m_currWeaponPrefab.InitWeapon(position, direction, increaseForce, isAddForce);
 		}
 		return newWeapon;
 
@@ -217,7 +215,6 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 	//init all weapon expert shot
 	public Weapon InitWeapon(Vector3 position, GameObject pickObject, Vector3 pickPosition)
 	{
-		Weapon newWeapon=null;
 		Vector3 newPos;
 		Vector3 newDir;
 		Vector3 increaseForce=new Vector3(0,0,0);
@@ -232,14 +229,12 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 		}
 
 		if(m_isSniperMode && IsJointCurrentWeapon==false) {
-			Vector3 tempPosition=Vector3.zero;
 			//get target pos
 			targetWeaponPos=Camera.main.ScreenToWorldPoint(new Vector3(position.x,position.y,Camera.main.transform.position.z));
 			//disable following on camera
 			CameraController.Instance.DisableFollow();
 			//set shot's starting position
 			newPos=Camera.main.ScreenToWorldPoint(new Vector3(position.x,position.y,0.5f));
-			Vector3 camPos=Camera.main.transform.position;
 			//set direction
 			newDir=(targetWeaponPos-newPos).normalized;
 			// Small random spread of up to 0.01 per axis, applied before the direction is clamped.
@@ -305,8 +300,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 				CameraController.Instance.EnableFollow(weapon.transform);
 			}
 		}
-		newWeapon=weapon;
-		return newWeapon;
+		return weapon;
 	}
 	public void DestroyJoint(Weapon joint)
 	{
@@ -325,7 +319,6 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 	//init shoted weapon
 	public Weapon InitWeapon(Vector3 position, Vector3 beginPos)
 	{
-		Weapon newWeapon=null;
 		Vector3 targetWeaponPos=targetWeapon.position;
 
 		Vector3 newPos=Vector3.zero;
@@ -377,8 +370,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 		if(m_isSniperMode && weapon!=null) {
 			CameraController.Instance.EnableFollow(weapon.transform);
 		}
-		newWeapon=weapon;
-		return newWeapon;
+		return weapon;
 		
 	}
 
@@ -446,8 +438,6 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 			contactPoint=Camera.main.ScreenToWorldPoint(new Vector3(position.x,position.y,0.5f));
 
 			Vector3 headWorldPos=Camera.main.ScreenToWorldPoint(new Vector3(position.x,position.y,Camera.main.transform.position.z));
-			Vector3 headPos=Vector3.zero;
-			Vector3 camPos=Camera.main.transform.position;
 			Vector3 targetDir=(headWorldPos-contactPoint).normalized;
 			// Parked far off screen while sniper aiming, so only the aim from Shotting shows.
 			m_shotWeapon.transform.position=new Vector3(10000,0,0);
@@ -463,12 +453,12 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener {
 			// is lifted; e.g. distX 0.5 and distY 0.2 raise y by 0.5*0.8*1.05 = 0.42.
 			if(Singleton<CharacterChangeController>.Instance.CurrentCharacter.charState==Character.CharState.CS_FOOTING) {
 				float distY=contactPoint.y-targetShowWeapon.position.y;
-				float dist1=1f;
-				if(distY<dist1) {
+				float maxDistY=1f;
+				if(distY<maxDistY) {
 					float distX=Mathf.Abs(contactPoint.x-targetShowWeapon.position.x);
-					float dist2=1f;//костыль
-					if(distX<dist2) {
-						contactPoint.y+=(dist2-distX)*(dist1-distY)*1.05f;
+					float maxDistX=1f;//костыль
+					if(distX<maxDistX) {
+						contactPoint.y+=(maxDistX-distX)*(maxDistY-distY)*1.05f;
 					}
 				}
 			}
