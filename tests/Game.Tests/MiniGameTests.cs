@@ -74,6 +74,7 @@ public class MiniGameTests : PartTest
 		comma.NumberFormat.NumberGroupSeparator = ".";
 		CultureInfo.CurrentCulture = comma;
 		Start();
+		UnityEngine.Random.InitState(7);
 		Click("MiniGamesButton", "RagdollGameButton", "PlayButton");
 		while (Scene.RagdollMiniGame.startCountLabel.gameObject.activeSelf)
 			Player.Wait(0.1f);
