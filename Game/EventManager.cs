@@ -9,12 +9,12 @@ public class EventManager : Singleton<EventManager>
 	/// Each delegate starts as an empty lambda so Notify calls need no null check even with no
 	/// subscribers.
 	/// </summary>
-	public static System.Action<WeaponBullet> OnCreatedBullet = new System.Action<WeaponBullet>((WeaponBullet a) => {});
-	public static System.Action<string> OnChangedMiniGame = new System.Action<string>((string a) => {});
-	public static System.Action OnLoadedScreenColliders = new System.Action(() => {});
-	public static System.Action<Character> OnLoadedCharacter = new System.Action<Character>((Character a) => {});
-	public static System.Action<Weapon> OnCreatedJointsWeapon = new System.Action<Weapon>((Weapon a) => {});
-	public static System.Action<Weapon> OnJointsWeaponAttachToScene = new System.Action<Weapon>((Weapon a) => {});
+	public static System.Action<WeaponBullet> OnCreatedBullet = (WeaponBullet a) => {};
+	public static System.Action<string> OnChangedMiniGame = (string a) => {};
+	public static System.Action OnLoadedScreenColliders = () => {};
+	public static System.Action<Character> OnLoadedCharacter = (Character a) => {};
+	public static System.Action<Weapon> OnCreatedJointsWeapon = (Weapon a) => {};
+	public static System.Action<Weapon> OnJointsWeaponAttachToScene = (Weapon a) => {};
 		
 	public static void NotifyLoadedCharacter(Character character)
 	{

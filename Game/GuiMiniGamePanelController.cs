@@ -36,10 +36,10 @@ public class GuiMiniGamePanelController : MonoBehaviour {
 		foreach(GameObject gameObject in containObjects){
 			gameObject.SetActive(false);
 		}
-		GuiEventer.OnShowStore+=new GuiEventer.OnShowStoreDelegate(OnShowStore);
-		GuiEventer.OnShowPopupWindow+=new GuiEventer.OnShwoPopupWindowDelegate(OnShowPopupWindow);
-		GuiEventer.OnToMiniGame+=new GuiEventer.OnToMiniGameDelegate(OnToMiniGame);
-		GuiEventer.OnOutMiniGame+=new GuiEventer.OnOutMiniGameDelegate(OnOutMiniGame);
+		GuiEventer.OnShowStore+=OnShowStore;
+		GuiEventer.OnShowPopupWindow+=OnShowPopupWindow;
+		GuiEventer.OnToMiniGame+=OnToMiniGame;
+		GuiEventer.OnOutMiniGame+=OnOutMiniGame;
 		// Update only runs while shown, where it watches touches to close the panel.
 		enabled=false;
 	}
